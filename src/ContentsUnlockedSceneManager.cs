@@ -73,7 +73,7 @@ public class ContentsUnlockedSceneManager : MonoBehaviour
 				yield return new WaitForSeconds (0.15f);
 				switch (TransitionTag) {
 				case "MainScene":
-						MainSceneManager.AppearMenuButtonType = MainSceneManager.MenuButtonType.StandbyHome;
+						MainSceneManager.AppearMenuButtonType = MainSceneManager.APPEAR_MAIN_MENU;
 						ChangeScene.Move ("MainScene");
 						break;
 				case "StorySelectScene":
@@ -83,7 +83,7 @@ public class ContentsUnlockedSceneManager : MonoBehaviour
 						ChangeScene.Move ("MissionPreparationScene");
 						break;
 				default:
-						MainSceneManager.AppearMenuButtonType = MainSceneManager.MenuButtonType.StandbyHome;
+						MainSceneManager.AppearMenuButtonType = MainSceneManager.APPEAR_MAIN_MENU;
 						ChangeScene.Move ("MainScene");
 						break;
 				}

@@ -12,7 +12,7 @@ public class CreditSceneManager : MonoBehaviour
 
 		void Start ()
 		{
-				MainSceneManager.AppearMenuButtonType = MainSceneManager.MenuButtonType.Return;
+				MainSceneManager.AppearMenuButtonType = MainSceneManager.APPEAR_SUB_MENU;
 				label.text = Credit.text;
 				label.autoResizeBoxCollider = true;
 				label.AssumeNaturalSize ();		

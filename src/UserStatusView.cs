@@ -299,7 +299,7 @@ public class UserStatusView : MonoBehaviour
     /// <param name='isCons'>
     /// Is cons.
     /// </param>
-    public bool AddJewel(int jewel, bool isCons)
+    public bool AddJewel(int jewel, bool isCons = false)
     {
         // Jewelを消費する
         if (isCons)
@@ -333,7 +333,7 @@ public class UserStatusView : MonoBehaviour
         }
         return true;
     }
-    public bool AddGold(int gold, bool isCons)
+    public bool AddGold(int gold, bool isCons = false)
     {
         if (isCons)
         {

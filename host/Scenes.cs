@@ -1,0 +1,181 @@
+// The engine's part that Unity's scene files play: each scene is built from the classes that live in it, their public
+// fields filled the way the scene file's references would fill them (a new object carrying the component, a blank
+// sprite or clip, an array as long as the indices the code uses), and the objects it builds carry on request the
+// components the code asks of them. The table below holds only what the code cannot tell.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+
+public static class Scenes
+{
+	public const string First = "IntroScene";
+
+	// The classes that live in each scene, the first being its manager (BookletScene has no script).
+	static readonly Dictionary<string, string[]> classes = new Dictionary<string, string[]>
+	{
+		{ "IntroScene", new[] { "IntoroAnimation" } },
+		{ "TitleScene", new[] { "TitleSceneManager", "UserStatusView", "AlertViewControler", "Blinker", "LbTapStart" } },
+		{ "MainScene", new[] { "MainSceneManager", "UserStatusView", "AlertViewControler", "Blinker", "InformationView", "MailView", "GlossaryLayerManager", "InputSerialCodeView", "OpenWebSite" } },
+		{ "StorySelectScene", new[] { "StorySelectSceneManager", "UserStatusView", "AlertViewControler" } },
+		{ "StoryPlayScene", new[] { "StoryPlaySceneManager", "AlertViewControler" } },
+		{ "StoryWordsRecScene", new[] { "StoryWordsRecSceneManager", "AfurekoPanel", "AfurekoListView", "AccountAuthView", "AlertViewControler", "UIRoot" } },
+		{ "MissionPreparationScene", new[] { "MissionPreparationSceneManager", "UserStatusView", "AlertViewControler" } },
+		{ "MissionStageSelectScene", new[] { "MissionStageSelectSceneManager", "UserStatusView", "AlertViewControler" } },
+		{ "MissionPlayScene", new[] { "MissionPlaySceneManager", "PauseGame", "JewelPay", "AlertViewControler", "UIRoot" } },
+		{ "MissionResultScene", new[] { "MissionResultSceneManager", "UserStatusView", "AlertViewControler" } },
+		{ "ShopScene", new[] { "ShopSceneManager", "UserStatusView", "AlertViewControler", "JewelPay" } },
+		{ "PhoneScene", new[] { "PhoneManager", "UserStatusView", "AlertViewControler" } },
+		{ "GalleryScene", new[] { "GallerySceneManager" } },
+		{ "WallPaperScene", new[] { "WallPaperSceneManager" } },
+		{ "SennyuDaysScene", new[] { "SennyuDaysManager", "AlertViewControler" } },
+		{ "CreditScene", new[] { "CreditSceneManager" } },
+		{ "ContentsUnlockedScene", new[] { "ContentsUnlockedSceneManager" } },
+		{ "BookletScene", new string[0] },
+	};
+
+	// Fields that hold a prefab (instantiated by the code, never live in the scene), with the tag it carries.
+	static readonly Dictionary<string, string> prefabs = new Dictionary<string, string>
+	{
+		{ "MissionPlaySceneManager.BtfWhitePref", "Butterfly" }, { "MissionPlaySceneManager.BtfMothPref", "Butterfly" },
+		{ "MissionPlaySceneManager.BtfRedPref", "Butterfly" }, { "MissionPlaySceneManager.BtfRainbowPref", "Butterfly" },
+		{ "MissionPlaySceneManager.BtfGreenPref", "Butterfly" }, { "MissionPlaySceneManager.BtfGoldPref", "Butterfly" },
+		{ "MissionPlaySceneManager.BtfKeyPref", "Butterfly" }, { "MissionPlaySceneManager.tandemObj", "Butterfly" },
+		{ "MissionPlaySceneManager.PointLabel", "MissionPointLabel" },
+		{ "InformationView.InfoTextPref", "InfoCellItem" }, { "InformationView.InfoBannerPef", "InfoCellItem" },
+		{ "InformationView.InfoPanelSpacerPref", "Untagged" }, { "MailView.InfoMailPref", "InfoCellItem" },
+		{ "MailView.InfoPanelSpacerPref", "Untagged" },
+		{ "MissionRanking.RankingNode", "RankingNode" }, { "PhoneManager.playLabel", "PlayLabel" },
+		{ "AfurekoListView.dl_scenarioCell", "SerifCell" },
+		{ "StorySelectSceneManager.epImgPref", "Untagged" }, { "StorySelectSceneManager.StorySelectSceneSpacer", "Untagged" },
+		{ "ShopSceneManager.ShopItemPref", "Untagged" }, { "ShopSceneManager.GameFeatNodePref", "Untagged" },
+		{ "WallPaperSceneManager.wallpaper", "Untagged" }, { "SennyuDaysManager.thum", "Untagged" },
+		{ "PhoneManager.icon", "Untagged" },
+		{ "BtfSprite.StrikeParticle", "Untagged" }, { "BtfSprite.ParticleTapEffect", "Untagged" },
+		{ "BtfSprite.ParticleArrow", "Untagged" }, { "BtfSprite.CrashParticle", "Untagged" },
+		{ "BtfSprite.ParticleNegativeEffect", "Untagged" }, { "MissionPlaySceneManager.ParticleArrow", "Untagged" },
+		{ "MissionPlaySceneManager.BurnOutParticle", "Untagged" }, { "MissionPlaySceneManager.label", "Untagged" },
+	};
+
+	// Objects that start hidden in their scene.
+	static readonly HashSet<string> hidden = new HashSet<string>
+	{
+		"AlertViewControler", "AlertViewControler.SingleFrame", "AlertViewControler.MultiFrame", "GlossaryLayerManager",
+		"TitleSceneManager.AddUserPanel", "TitleSceneManager.StartLabel", "TitleSceneManager.ReStartLabel",
+		"TitleSceneManager.Indicator", "TitleSceneManager.LoadingLabel",
+	};
+
+	// Array fields, with the length the code's indices need.
+	static readonly Dictionary<string, int> lengths = new Dictionary<string, int>
+	{
+		{ "MainSceneManager.BtnMainMenu", 4 }, { "MainSceneManager.BtnSubMenu", 4 },
+		{ "MissionPlaySceneManager.GameBGSprites", 3 }, { "MissionPlaySceneManager.GameBGDtSprites", 3 },
+		{ "MissionPlaySceneManager.Faces", 6 }, { "MissionPlaySceneManager.Eqips", 9 },
+		{ "MissionPlaySceneManager.Barrier", 4 }, { "MissionPlaySceneManager.EXTENTIONS", 4 },
+		{ "MissionPlaySceneManager.ChFeaverSps", 6 }, { "MissionPlaySceneManager.ChFeaverEffectSps", 6 },
+		{ "MissionPlaySceneManager.SeBtfTapFvs", 12 }, { "MissionPlaySceneManager.SeBtfTaps", 12 },
+		{ "MissionRanking.CharaFaceSPAry", 6 }, { "MissionResultSceneManager.resultBgs", 3 },
+		{ "MissionStageSelectSceneManager.CharaSps", 6 }, { "MpsEquipListLayer.HeadPhones", 8 },
+	};
+
+	// TextAsset fields, with the Resources file that the scene gives them.
+	static readonly Dictionary<string, string> texts = new Dictionary<string, string>
+	{
+		{ "CreditSceneManager.credit", "Credit/credit" },
+	};
+
+	static readonly Assembly game = typeof(TitleSceneManager).Assembly;
+	// The game's scripts already in the scene, which other scripts' fields of that type refer to.
+	static readonly Dictionary<Type, Component> built = new Dictionary<Type, Component>();
+
+	/// <summary>Called by the engine when a scene is loaded.</summary>
+	public static void Load(string name)
+	{
+		string[] names;
+		if (!classes.TryGetValue(name, out names))
+		{
+			Console.WriteLine("no scene named " + name);
+			return;
+		}
+		built.Clear();
+		Engine.BuildScene(() =>
+		{
+			foreach (string className in names)
+			{
+				Type type = Find(className);
+				if (!built.ContainsKey(type)) Make(null, className, className, type, 0, false);
+			}
+		});
+	}
+
+	public static Type Find(string className)
+	{
+		return game.GetType(className) ?? typeof(GameObject).Assembly.GetType(className);
+	}
+
+	/// <summary>The engine's ComponentServer: the component the code asks of a built object, filled like the rest.</summary>
+	public static Component Serve(GameObject go, Type type)
+	{
+		Component added = null;
+		Engine.BuildScene(() => Fill(added = Add(go, type), 0, Engine.IsPrefab(go)));
+		return added;
+	}
+
+	static Component Add(GameObject go, Type type)
+	{
+		Component c = type == typeof(Transform) ? go.transform : go.AddComponent(type);
+		if (type.Assembly == game && !Engine.IsPrefab(go) && !built.ContainsKey(type)) built[type] = c;
+		return c;
+	}
+
+	static void Fill(Component owner, int depth, bool inPrefab)
+	{
+		Type type = owner.GetType();
+		if (type.Assembly != game) return;
+		foreach (FieldInfo f in type.GetFields(BindingFlags.Public | BindingFlags.Instance))
+		{
+			if (f.GetValue(owner) != null && !f.FieldType.IsArray) continue;
+			string key = type.Name + "." + f.Name;
+			if (!f.FieldType.IsArray)
+			{
+				f.SetValue(owner, Make(owner, f.Name, key, f.FieldType, depth, inPrefab));
+				continue;
+			}
+			int length;
+			if (!lengths.TryGetValue(key, out length)) continue;
+			Type element = f.FieldType.GetElementType();
+			Array array = Array.CreateInstance(element, length);
+			for (int i = 0; i < length; i++) array.SetValue(Make(owner, f.Name + i, key, element, depth, inPrefab), i);
+			f.SetValue(owner, array);
+		}
+	}
+
+	/// <summary>The value a scene file would give a field: an asset, a prefab, another script of the scene, or a
+	/// new object under the owner carrying the component.</summary>
+	static object Make(Component owner, string name, string key, Type type, int depth, bool inPrefab)
+	{
+		if (type == typeof(Sprite)) return Resources.Load<Sprite>(name);
+		if (type == typeof(AudioClip)) return Resources.Load<AudioClip>(name);
+		if (type == typeof(TextAsset))
+		{
+			string path;
+			return texts.TryGetValue(key, out path) ? Resources.Load(path) : null;
+		}
+		bool component = typeof(Component).IsAssignableFrom(type) && !type.IsAbstract;
+		if (type != typeof(GameObject) && (!component || depth > 3)) return null;
+		string tag;
+		bool prefab = prefabs.TryGetValue(key, out tag);
+		Component existing;
+		if (!prefab && !inPrefab && built.TryGetValue(type, out existing)) return existing;
+		GameObject go = prefab || inPrefab ? Engine.NewPrefab(name) : new GameObject(name);
+		Engine.Serve(go);
+		go.tag = tag ?? "Untagged";
+		if (owner != null && !prefab) go.transform.parent = owner.transform;
+		if (hidden.Contains(key) || hidden.Contains(type.Name)) go.SetActive(false);
+		if (type == typeof(GameObject)) return go;
+		Component c = Add(go, type);
+		Fill(c, depth + 1, prefab || inPrefab);
+		return c;
+	}
+}
