@@ -44,7 +44,7 @@ namespace UnityEngine
 		/// <summary>Ends every object, coroutine and timer and starts the clock and PlayerPrefs again from GAME_DATA.</summary>
 		public static void Reset()
 		{
-			foreach (GameObject go in objects.ToArray()) if (go.transform.parent == null) DestroyNow(go);
+			foreach (GameObject go in objects.ToArray()) if (!go.destroyed && (object)go.transform.parent == null) DestroyNow(go);
 			objects.Clear();
 			coroutines.Clear();
 			invokes.Clear();
@@ -270,7 +270,7 @@ namespace UnityEngine
 		internal static void DestroyNow(Object target)
 		{
 			GameObject go = target as GameObject;
-			if (go == null)
+			if ((object)go == null)
 			{
 				Component c = (Component)target;
 				if (c is Transform) { DestroyNow(c.gameObject); return; }
