@@ -76,16 +76,16 @@ public static class Program
 		public HostError(string message) : base(message) { }
 	}
 
-	/// <summary>The live scripts of a class of the game, active ones first.</summary>
+	/// <summary>The live scripts of a class of the game, active ones first, each in the order they were made.</summary>
 	static List<Component> Live(string className)
 	{
 		Type type = typeof(TitleSceneManager).Assembly.GetType(className);
 		if (type == null || !typeof(Component).IsAssignableFrom(type)) throw new HostError("no class " + className);
 		List<Component> found = new List<Component>();
-		foreach (GameObject go in Engine.Objects())
-			foreach (Component c in go.GetComponents<Component>())
-				if (type.IsInstanceOfType(c)) found.Add(c);
-		found.Sort((a, b) => b.gameObject.activeInHierarchy.CompareTo(a.gameObject.activeInHierarchy));
+		foreach (bool active in new[] { true, false })
+			foreach (GameObject go in Engine.Objects())
+				foreach (Component c in go.GetComponents<Component>())
+					if (type.IsInstanceOfType(c) && go.activeInHierarchy == active) found.Add(c);
 		if (found.Count == 0) throw new HostError("no live " + className);
 		return found;
 	}
@@ -94,7 +94,11 @@ public static class Program
 	{
 		int dot = target.LastIndexOf('.');
 		if (dot < 0) throw new HostError("tap Class.Method");
-		Component c = Live(target.Substring(0, dot))[0];
+		string[] named = target.Substring(0, dot).TrimEnd(']').Split('[');
+		int n = named.Length > 1 ? int.Parse(named[1]) : 1;
+		List<Component> found = Live(named[0]);
+		if (n < 1 || n > found.Count) throw new HostError("only " + found.Count + " live " + named[0]);
+		Component c = found[n - 1];
 		string name = target.Substring(dot + 1);
 		foreach (MethodInfo m in c.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance))
 		{
