@@ -251,8 +251,8 @@ public class PanelEpImg : MonoBehaviour {
 		MusicManager.playOneShot ("Sounds/SE/SE_02");
 
 		Dictionary<string,string> unlockEpData = epData [epIndex - 1];
-		// Reads the previous episode, so this panel must never be episode 1.
-		Dictionary<string,string> unlockEp = epData [epIndex - 2];
+		// 第1話には前の話がないので自分の話を読む（条件文はランクだけ）
+		Dictionary<string,string> unlockEp = epData [epIndex > 1 ? epIndex - 2 : 0];
 
 		string title = unlockEpData ["title"];
 		string epNum = unlockEpData ["episode"];
@@ -263,7 +263,9 @@ public class PanelEpImg : MonoBehaviour {
 		int num = Prefix.UNLOCKED_RANK_ARR [epIndex - 1];
 
 		string s = string.Empty;
-		if (epIndex == 2) {
+		if (epIndex == 1) {
+			s =  "ストーリー" + epNum + "『" + title + "』\n\n解放条件\n"+"ランクを"+num +"にする";
+		}else if (epIndex == 2) {
 
 			s =  "ストーリー" + epNum + "『" + title + "』\n\n解放条件\n" + prevEpNum + "『" + prevTtl + "』を聴く";
 		}else {
@@ -271,7 +273,7 @@ public class PanelEpImg : MonoBehaviour {
 			s =  "ストーリー" + epNum + "『" + title + "』\n\n解放条件\n"+"ランクを"+num +"にする\n"+ prevEpNum + "『" + prevTtl + "』を聴く";
 		}
 
-		int jewel = SaveDataManager.LoadIntValueWithKey ("GEYEwa8G1e");
+		int jewel = SaveDataManager.LoadIntValueWithKey ("userJewel");
 
 		// Early purchase is offered only for the next episode in sequence, when at least one
 		// episode is unlocked and the player has some jewels; otherwise only the conditions are
