@@ -17,7 +17,7 @@ public static class Scenes
 	{
 		{ "IntroScene", new[] { "IntoroAnimation" } },
 		{ "TitleScene", new[] { "TitleSceneManager", "UserStatusView", "AlertViewControler", "Blinker", "LbTapStart" } },
-		{ "MainScene", new[] { "MainSceneManager", "UserStatusView", "AlertViewControler", "Blinker", "InformationView", "MailView", "GlossaryLayerManager", "InputSerialCodeView", "OpenWebSite" } },
+		{ "MainScene", new[] { "MainSceneManager", "UserStatusView", "AlertViewControler", "Blinker", "InformationView", "MailView", "GlossaryLayerManager", "InputSerialCodeView", "OpenWebSite", "AddUserPanelManager" } },
 		{ "StorySelectScene", new[] { "StorySelectSceneManager", "UserStatusView", "AlertViewControler" } },
 		{ "StoryPlayScene", new[] { "StoryPlaySceneManager", "AlertViewControler" } },
 		{ "StoryWordsRecScene", new[] { "StoryWordsRecSceneManager", "AfurekoPanel", "AfurekoListView", "AccountAuthView", "AlertViewControler", "UIRoot" } },
@@ -64,9 +64,13 @@ public static class Scenes
 		"AlertViewControler", "AlertViewControler.SingleFrame", "AlertViewControler.MultiFrame", "GlossaryLayerManager",
 		"TitleSceneManager.AddUserPanel", "TitleSceneManager.StartLabel", "TitleSceneManager.ReStartLabel",
 		"TitleSceneManager.Indicator", "TitleSceneManager.LoadingLabel",
+		"PhoneManager.callObj", "PhoneManager.phoneListObj", "PhoneManager.ScrollView", "PhoneManager.phoneCallLayer",
+		"PhoneManager.firstPlayAcceptBtn", "WallPaperSceneManager.SavePanel", "SennyuDaysManager.days",
+		"SennyuDaysManager.btn", "DaysNumber.NewIcon", "MainSceneManager.daysBadge", "ShopSceneManager.GoodsPanel",
+		"ShopSceneManager.GoodsDetailPanel", "ShopSceneManager.JewelPurchasePanel", "ShopSceneManager.GameFeatPanel",
 	};
 
-	// Array fields, with the length the code's indices need.
+	// Array and list fields, with the length the code's indices need.
 	static readonly Dictionary<string, int> lengths = new Dictionary<string, int>
 	{
 		{ "MainSceneManager.BtnMainMenu", 4 }, { "MainSceneManager.BtnSubMenu", 4 },
@@ -77,6 +81,7 @@ public static class Scenes
 		{ "MissionPlaySceneManager.SeBtfTapFvs", 12 }, { "MissionPlaySceneManager.SeBtfTaps", 12 },
 		{ "MissionRanking.CharaFaceSPAry", 6 }, { "MissionResultSceneManager.resultBgs", 3 },
 		{ "MissionStageSelectSceneManager.CharaSps", 6 }, { "MpsEquipListLayer.HeadPhones", 8 },
+		{ "PhoneManager.iconList", 6 }, { "PhoneManager.callCharaList", 6 }, { "PhoneList.iconList", 6 },
 	};
 
 	// TextAsset fields, with the Resources file that the scene gives them.
@@ -137,17 +142,18 @@ public static class Scenes
 		{
 			if (f.GetValue(owner) != null && !f.FieldType.IsArray) continue;
 			string key = type.Name + "." + f.Name;
-			if (!f.FieldType.IsArray)
+			bool list = f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>);
+			if (!f.FieldType.IsArray && !list)
 			{
 				f.SetValue(owner, Make(owner, f.Name, key, f.FieldType, depth, inPrefab));
 				continue;
 			}
 			int length;
 			if (!lengths.TryGetValue(key, out length)) continue;
-			Type element = f.FieldType.GetElementType();
+			Type element = list ? f.FieldType.GetGenericArguments()[0] : f.FieldType.GetElementType();
 			Array array = Array.CreateInstance(element, length);
 			for (int i = 0; i < length; i++) array.SetValue(Make(owner, f.Name + i, key, element, depth, inPrefab), i);
-			f.SetValue(owner, array);
+			f.SetValue(owner, list ? Activator.CreateInstance(f.FieldType, array) : array);
 		}
 	}
 
@@ -168,6 +174,10 @@ public static class Scenes
 		bool prefab = prefabs.TryGetValue(key, out tag);
 		Component existing;
 		if (!prefab && !inPrefab && built.TryGetValue(type, out existing)) return existing;
+		// A scene file can't refer to another scene's manager: such a field stays empty.
+		if (!prefab && !inPrefab && owner != null)
+			foreach (string[] scene in classes.Values)
+				if (scene.Length > 0 && scene[0] == type.Name) return null;
 		GameObject go = prefab || inPrefab ? Engine.NewPrefab(name) : new GameObject(name);
 		Engine.Serve(go);
 		go.tag = tag ?? "Untagged";

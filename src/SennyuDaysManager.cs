@@ -168,7 +168,7 @@ public class SennyuDaysManager : MonoBehaviour {
 
 			Indicator.SetActive (true);
 		} else {
-			AndroidToast.ShowToastNotification("最後のページです");
+			AndroidToast.ShowToastNotification("最初のページです");
 		}
 	}
 
