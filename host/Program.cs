@@ -94,7 +94,12 @@ public static class Program
 	{
 		int dot = target.LastIndexOf('.');
 		if (dot < 0) throw new HostError("tap Class.Method");
-		Component c = Live(target.Substring(0, dot))[0];
+		string className = target.Substring(0, dot);
+		int n = 1, bracket = className.IndexOf('[');
+		if (bracket > 0 && int.TryParse(className.Substring(bracket + 1).TrimEnd(']'), out n)) className = className.Substring(0, bracket);
+		List<Component> found = Live(className);
+		if (n < 1 || n > found.Count) throw new HostError("only " + found.Count + " live " + className);
+		Component c = found[n - 1];
 		string name = target.Substring(dot + 1);
 		foreach (MethodInfo m in c.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance))
 		{

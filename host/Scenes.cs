@@ -17,7 +17,7 @@ public static class Scenes
 	{
 		{ "IntroScene", new[] { "IntoroAnimation" } },
 		{ "TitleScene", new[] { "TitleSceneManager", "UserStatusView", "AlertViewControler", "Blinker", "LbTapStart" } },
-		{ "MainScene", new[] { "MainSceneManager", "UserStatusView", "AlertViewControler", "Blinker", "InformationView", "MailView", "GlossaryLayerManager", "InputSerialCodeView", "OpenWebSite" } },
+		{ "MainScene", new[] { "MainSceneManager", "UserStatusView", "AlertViewControler", "Blinker", "InformationView", "MailView", "GlossaryLayerManager", "InputSerialCodeView", "OpenWebSite", "AddUserPanelManager" } },
 		{ "StorySelectScene", new[] { "StorySelectSceneManager", "UserStatusView", "AlertViewControler" } },
 		{ "StoryPlayScene", new[] { "StoryPlaySceneManager", "AlertViewControler" } },
 		{ "StoryWordsRecScene", new[] { "StoryWordsRecSceneManager", "AfurekoPanel", "AfurekoListView", "AccountAuthView", "AlertViewControler", "UIRoot" } },
@@ -30,7 +30,7 @@ public static class Scenes
 		{ "GalleryScene", new[] { "GallerySceneManager" } },
 		{ "WallPaperScene", new[] { "WallPaperSceneManager" } },
 		{ "SennyuDaysScene", new[] { "SennyuDaysManager", "AlertViewControler" } },
-		{ "CreditScene", new[] { "CreditSceneManager" } },
+		{ "CreditScene", new[] { "CreditSceneManager", "BtnHome" } },
 		{ "ContentsUnlockedScene", new[] { "ContentsUnlockedSceneManager" } },
 		{ "BookletScene", new string[0] },
 	};
@@ -64,12 +64,15 @@ public static class Scenes
 		"AlertViewControler", "AlertViewControler.SingleFrame", "AlertViewControler.MultiFrame", "GlossaryLayerManager",
 		"TitleSceneManager.AddUserPanel", "TitleSceneManager.StartLabel", "TitleSceneManager.ReStartLabel",
 		"TitleSceneManager.Indicator", "TitleSceneManager.LoadingLabel",
+		"InformationView", "InformationView.DetailPanel", "infoCellItem.NewIcon", "infoCellItem.EndLine",
+		"MainSceneManager.ProfileViewPanel", "MainSceneManager.DebugLabel", "ShopSceneManager.GoodsPanel",
+		"ShopSceneManager.GoodsDetailPanel", "ShopSceneManager.JewelPurchasePanel", "ShopSceneManager.GameFeatPanel",
 	};
 
 	// Array fields, with the length the code's indices need.
 	static readonly Dictionary<string, int> lengths = new Dictionary<string, int>
 	{
-		{ "MainSceneManager.BtnMainMenu", 4 }, { "MainSceneManager.BtnSubMenu", 4 },
+		{ "MainSceneManager.BtnMainMenu", 4 }, { "MainSceneManager.BtnSubMenu", 5 },
 		{ "MissionPlaySceneManager.GameBGSprites", 3 }, { "MissionPlaySceneManager.GameBGDtSprites", 3 },
 		{ "MissionPlaySceneManager.Faces", 6 }, { "MissionPlaySceneManager.Eqips", 9 },
 		{ "MissionPlaySceneManager.Barrier", 4 }, { "MissionPlaySceneManager.EXTENTIONS", 4 },
@@ -82,7 +85,7 @@ public static class Scenes
 	// TextAsset fields, with the Resources file that the scene gives them.
 	static readonly Dictionary<string, string> texts = new Dictionary<string, string>
 	{
-		{ "CreditSceneManager.credit", "Credit/credit" },
+		{ "CreditSceneManager.Credit", "Credit/credit" },
 	};
 
 	static readonly Assembly game = typeof(TitleSceneManager).Assembly;

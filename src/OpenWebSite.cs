@@ -19,7 +19,7 @@ public class OpenWebSite : MonoBehaviour
 	{
 		MusicManager.playOneShot("Sounds/SE/SE_01");
 		if( alert != null){
-			alert.ShowMultiAlert("潜入ゲーム』公式サイトへ移動しますか？\n(ブラウザが起動します)", AlertSuccess, "はい", "いいえ");
+			alert.ShowMultiAlert("『潜入ゲーム』公式サイトへ移動しますか？\n(ブラウザが起動します)", AlertSuccess, "はい", "いいえ");
 			Url = siteUrl;
 
 		}else{

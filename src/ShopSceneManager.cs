@@ -73,7 +73,7 @@ public class ShopSceneManager : MonoBehaviour {
 			ary  = new string[6]{"sakichi", "pina", "kyou", "take", "pres", "naru"};
 		}
 		string tag = ary[UnityEngine.Random.Range(0, ary.Length)];
-		if(!IsPlayVoice && ShopCharacter != string.Empty){
+		if(!IsPlayVoice && !string.IsNullOrEmpty(ShopCharacter)){
 			tag = ShopCharacter;
 		}else{
 			ShopCharacter = tag;

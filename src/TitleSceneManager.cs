@@ -176,7 +176,7 @@ public class TitleSceneManager : MonoBehaviour
 								yield return www;
 								if (www.error == null) {
 										var tmpPath = Application.temporaryCachePath + "/ct.zip";
-										var savePath = Application.persistentDataPath + "/galritro";
+										var savePath = Application.persistentDataPath + "/fukuya";
 					
 										File.Delete (tmpPath);
 										File.WriteAllBytes (tmpPath, www.bytes);
