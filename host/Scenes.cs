@@ -30,7 +30,7 @@ public static class Scenes
 		{ "GalleryScene", new[] { "GallerySceneManager" } },
 		{ "WallPaperScene", new[] { "WallPaperSceneManager" } },
 		{ "SennyuDaysScene", new[] { "SennyuDaysManager", "AlertViewControler" } },
-		{ "CreditScene", new[] { "CreditSceneManager" } },
+		{ "CreditScene", new[] { "CreditSceneManager", "BtnHome" } },
 		{ "ContentsUnlockedScene", new[] { "ContentsUnlockedSceneManager" } },
 		{ "BookletScene", new string[0] },
 	};
@@ -66,14 +66,16 @@ public static class Scenes
 		"TitleSceneManager.Indicator", "TitleSceneManager.LoadingLabel",
 		"PhoneManager.callObj", "PhoneManager.phoneListObj", "PhoneManager.ScrollView", "PhoneManager.phoneCallLayer",
 		"PhoneManager.firstPlayAcceptBtn", "WallPaperSceneManager.SavePanel", "SennyuDaysManager.days",
-		"SennyuDaysManager.btn", "DaysNumber.NewIcon", "MainSceneManager.daysBadge", "ShopSceneManager.GoodsPanel",
+		"SennyuDaysManager.btn", "DaysNumber.NewIcon", "MainSceneManager.daysBadge",
+		"InformationView", "InformationView.DetailPanel", "infoCellItem.NewIcon", "infoCellItem.EndLine",
+		"MainSceneManager.ProfileViewPanel", "MainSceneManager.DebugLabel", "ShopSceneManager.GoodsPanel",
 		"ShopSceneManager.GoodsDetailPanel", "ShopSceneManager.JewelPurchasePanel", "ShopSceneManager.GameFeatPanel",
 	};
 
 	// Array and list fields, with the length the code's indices need.
 	static readonly Dictionary<string, int> lengths = new Dictionary<string, int>
 	{
-		{ "MainSceneManager.BtnMainMenu", 4 }, { "MainSceneManager.BtnSubMenu", 4 },
+		{ "MainSceneManager.BtnMainMenu", 4 }, { "MainSceneManager.BtnSubMenu", 5 },
 		{ "MissionPlaySceneManager.GameBGSprites", 3 }, { "MissionPlaySceneManager.GameBGDtSprites", 3 },
 		{ "MissionPlaySceneManager.Faces", 6 }, { "MissionPlaySceneManager.Eqips", 9 },
 		{ "MissionPlaySceneManager.Barrier", 4 }, { "MissionPlaySceneManager.EXTENTIONS", 4 },
@@ -87,7 +89,7 @@ public static class Scenes
 	// TextAsset fields, with the Resources file that the scene gives them.
 	static readonly Dictionary<string, string> texts = new Dictionary<string, string>
 	{
-		{ "CreditSceneManager.credit", "Credit/credit" },
+		{ "CreditSceneManager.Credit", "Credit/credit" },
 	};
 
 	static readonly Assembly game = typeof(TitleSceneManager).Assembly;
