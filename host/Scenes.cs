@@ -64,6 +64,7 @@ public static class Scenes
 		"AlertViewControler", "AlertViewControler.SingleFrame", "AlertViewControler.MultiFrame", "GlossaryLayerManager",
 		"TitleSceneManager.AddUserPanel", "TitleSceneManager.StartLabel", "TitleSceneManager.ReStartLabel",
 		"TitleSceneManager.Indicator", "TitleSceneManager.LoadingLabel",
+		"MissionPreparationSceneManager.ShowRankingLayer", "infoCellItem.NewIcon",
 	};
 
 	// Array fields, with the length the code's indices need.

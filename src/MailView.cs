@@ -103,7 +103,7 @@ public class MailView : MonoBehaviour
 			dataclause = KiiClause.Equals("ARMSaveKeyMailKind", kind);
 		} else {
 			KiiClause dataclause1 = KiiClause.Equals("ARMSaveKeyMailKind", kind);
-			KiiClause dataclause2 = KiiClause.Equals("ARMSaveKeyMailToUser", ARM.GetMyUserID());
+			KiiClause dataclause2 = KiiClause.Equals("ARMSaveKeyMailUserID", ARM.GetMyUserID());
 			dataclause = KiiClause.And(dataclause1, dataclause2);
 		}
 		KiiQuery query = new KiiQuery(dataclause);
@@ -179,11 +179,9 @@ public class MailView : MonoBehaviour
 	/// 配信設定ユーザー、種別、お知らせ表示用の情報の辞書
 	public void SendMail(string userID, int kind, Dictionary<string, string> dataDic)
 	{
-		Debug.LogError("未実装です");
-		
 		KiiObject mailObj = Kii.Bucket("mail").NewKiiObject();
 		mailObj["ARMSaveKeyMailKind"] = kind;		// メール種別
-		mailObj["ARMSaveKeyMailToUser"] = userID;	// メールの送信先のユーザーID
+		mailObj["ARMSaveKeyMailUserID"] = userID;	// メールの送信先のユーザーID
 		mailObj["ARMSaveKeyMailFromUser"] = ARM.GetMyUserID();	// メールを送ってくれたユーザーのID
 		if (ARM.GetNickName() != string.Empty) {
 			mailObj["ARMSaveKeyMailFromUserNickName"] = ARM.GetNickName(); // 送ってくれたユーザーのニックネーム
@@ -192,6 +190,7 @@ public class MailView : MonoBehaviour
 			mailObj["ARMSaveKeyMailFromUserIconURL"] = ARM.GetUserIconURL(); // 送ってくれたユーザーの画像アドレス
 		}
 		mailObj["ARMSaveKeyMailDataDic"] = dataDic; // 見せるためのディクショナリー
+		mailObj.Save(delegate(KiiObject savedObj, Exception e) {});
 	}
 
 	/// <summary>

@@ -140,6 +140,7 @@ public class MissionResultSceneManager : MonoBehaviour
 				SaveDataManager.SaveIntValueWithKey(hsKey , score);
 				isHighScore = true;
 			}
+			ARMRankingManager.SendScoreAndUpdate(order, score, difficulty);
 		}
 
 		// D7 pads to seven digits, e.g. 4500 becomes "0004500", which matches the shuffle digits.

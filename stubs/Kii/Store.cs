@@ -1,5 +1,6 @@
 // Stand-in (a small working replacement) for the Kii Cloud SDK: its store. Users and bucket objects are kept in one
-// JSON file, kii.json in the GAME_DATA folder (UnityEngine.Application.persistentDataPath), written after every change:
+// JSON file, kii.json in the GAME_DATA folder (UnityEngine.Application.persistentDataPath), or in the KII_DATA folder
+// when that is set (one cloud for several devices, each a GAME_DATA folder), written after every change:
 // { "users": { "<name>": { "id", "password", "fields": {..} } },
 //   "buckets": { "<bucket>": { "<object id>": { "fields": {..}, "bodyType", "body" (base64) } } } }
 // Field values are JSON numbers, strings, booleans and objects; a System.Uri is kept as its string.
@@ -42,10 +43,11 @@ namespace KiiCorp.Cloud.Storage
 		static string file;
 		static DateTime stamp;
 
-		// Read at first use and when the file changes; a new GAME_DATA folder also logs the current user out.
+		// Read at first use and when the file changes; a new folder also logs the current user out.
 		internal static KiiData Load()
 		{
-			string path = Path.Combine(UnityEngine.Application.persistentDataPath, "kii.json");
+			string dir = Environment.GetEnvironmentVariable("KII_DATA");
+			string path = Path.Combine(string.IsNullOrEmpty(dir) ? UnityEngine.Application.persistentDataPath : dir, "kii.json");
 			if (path != file)
 			{
 				file = path;
@@ -63,6 +65,7 @@ namespace KiiCorp.Cloud.Storage
 
 		internal static void Write()
 		{
+			Directory.CreateDirectory(Path.GetDirectoryName(file));
 			File.WriteAllText(file + ".tmp", JsonSerializer.Serialize(data, options));
 			File.Move(file + ".tmp", file, true);
 			stamp = File.GetLastWriteTimeUtc(file);
