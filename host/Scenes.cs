@@ -70,6 +70,7 @@ public static class Scenes
 		"InformationView", "InformationView.DetailPanel", "infoCellItem.NewIcon", "infoCellItem.EndLine",
 		"MainSceneManager.ProfileViewPanel", "MainSceneManager.DebugLabel", "ShopSceneManager.GoodsPanel",
 		"ShopSceneManager.GoodsDetailPanel", "ShopSceneManager.JewelPurchasePanel", "ShopSceneManager.GameFeatPanel",
+		"MissionPreparationSceneManager.ShowRankingLayer",
 	};
 
 	// Array and list fields, with the length the code's indices need.
