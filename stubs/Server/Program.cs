@@ -5,8 +5,9 @@
 // Dubbing-site API: <name>.php is the folder of its data; ep and page choose ep<N>-page<M>.json, else id chooses
 // id<X>.json, answered as {"result":{"flg":1,["nextPage":<M+1 if that file exists, else 0>,]"data":<file>}}.
 // login.php answers flg 1 with the nickname and user_code of the line of login.php/accounts.txt
-// (mail<TAB>pass<TAB>nickname<TAB>user_code) that matches, -1 otherwise. At its start it makes the asset packs
-// MainSceneManager checks as sparse blank files. Usage: Server [port (8080)] [folder holding files/].
+// (mail<TAB>pass<TAB>nickname<TAB>user_code) that matches, -1 otherwise. uploadAfrec.php takes one recording as the
+// POST body (id, ep and the line's number no in the query), keeps nothing and answers flg 1. At its start it makes
+// the asset packs MainSceneManager checks as sparse blank files. Usage: Server [port (8080)] [folder holding files/].
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -21,7 +22,7 @@ using System.Threading.Tasks;
 public static class WebServer
 {
 	static string files;
-	static readonly string[] api = { "login.php", "getMyFavoriteScriptList.php", "getMyFavoriteAfrecList.php", "getScriptData.php", "getAfrecData.php" };
+	static readonly string[] api = { "login.php", "getMyFavoriteScriptList.php", "getMyFavoriteAfrecList.php", "getScriptData.php", "getAfrecData.php", "uploadAfrec.php" };
 
 	static void Main(string[] args)
 	{
@@ -79,8 +80,14 @@ public static class WebServer
 				string[] lines = head.Split("\r\n");
 				string[] req = lines[0].Split(' ');
 				string target = req[1], host = "";
+				long body = 0;
 				foreach (string l in lines)
+				{
 					if (l.StartsWith("Host:", StringComparison.OrdinalIgnoreCase)) host = l.Substring(5).Trim();
+					if (l.StartsWith("Content-Length:", StringComparison.OrdinalIgnoreCase)) body = long.Parse(l.Substring(15).Trim());
+				}
+				byte[] buffer = new byte[8192];
+				for (int n; body > 0 && (n = s.Read(buffer, 0, (int)Math.Min(buffer.Length, body))) > 0; ) body -= n;
 				if (target.StartsWith("http://", StringComparison.OrdinalIgnoreCase))
 				{
 					target = target.Substring(7);
@@ -135,6 +142,7 @@ public static class WebServer
 			q[eq < 0 ? pair : pair.Substring(0, eq)] = eq < 0 ? "" : Uri.UnescapeDataString(pair.Substring(eq + 1));
 		}
 		string v(string k) { return q.TryGetValue(k, out string x) ? x : ""; }
+		if (name == "uploadAfrec.php") return Send(s, head, 200, null, "{\"result\":{\"flg\":1}}");
 		if (name == "login.php")
 		{
 			string accounts = Path.Combine(dir, "accounts.txt");
