@@ -47,7 +47,7 @@ public static class Scenes
 		{ "InformationView.InfoPanelSpacerPref", "Untagged" }, { "MailView.InfoMailPref", "InfoCellItem" },
 		{ "MailView.InfoPanelSpacerPref", "Untagged" },
 		{ "MissionRanking.RankingNode", "RankingNode" }, { "PhoneManager.playLabel", "PlayLabel" },
-		{ "AfurekoListView.dl_scenarioCell", "SerifCell" },
+		{ "AfurekoListView.dl_scenarioCell", "SerifCell" }, { "StoryWordsRecSceneManager.UserCellPref", "Untagged" },
 		{ "StorySelectSceneManager.epImgPref", "Untagged" }, { "StorySelectSceneManager.StorySelectSceneSpacer", "Untagged" },
 		{ "ShopSceneManager.ShopItemPref", "Untagged" }, { "ShopSceneManager.GameFeatNodePref", "Untagged" },
 		{ "WallPaperSceneManager.wallpaper", "Untagged" }, { "SennyuDaysManager.thum", "Untagged" },
@@ -64,6 +64,7 @@ public static class Scenes
 		"AlertViewControler", "AlertViewControler.SingleFrame", "AlertViewControler.MultiFrame", "GlossaryLayerManager",
 		"TitleSceneManager.AddUserPanel", "TitleSceneManager.StartLabel", "TitleSceneManager.ReStartLabel",
 		"TitleSceneManager.Indicator", "TitleSceneManager.LoadingLabel",
+		"StoryWordsRecSceneManager.RecBtn", "AfurekoUplodadView",
 	};
 
 	// Array fields, with the length the code's indices need.
