@@ -94,7 +94,8 @@ public static class Program
 	{
 		int dot = target.LastIndexOf('.');
 		if (dot < 0) throw new HostError("tap Class.Method");
-		Component c = Live(target.Substring(0, dot))[0];
+		string[] nth = target.Substring(0, dot).Split('#');
+		Component c = Nth(nth[0], nth.Length > 1 ? int.Parse(nth[1]) : 1);
 		string name = target.Substring(dot + 1);
 		foreach (MethodInfo m in c.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance))
 		{
@@ -122,9 +123,15 @@ public static class Program
 
 	static void Mouse(string className, int n)
 	{
+		Engine.Call(Nth(className, n), "OnMouseDown");
+	}
+
+	/// <summary>The n-th live script of that class (from 1).</summary>
+	static Component Nth(string className, int n)
+	{
 		List<Component> found = Live(className);
 		if (n < 1 || n > found.Count) throw new HostError("only " + found.Count + " live " + className);
-		Engine.Call(found[n - 1], "OnMouseDown");
+		return found[n - 1];
 	}
 
 	/// <summary>The scene's name, every active label's text by its object's name, and the open alert.</summary>
