@@ -47,7 +47,7 @@ public static class Scenes
 		{ "InformationView.InfoPanelSpacerPref", "Untagged" }, { "MailView.InfoMailPref", "InfoCellItem" },
 		{ "MailView.InfoPanelSpacerPref", "Untagged" },
 		{ "MissionRanking.RankingNode", "RankingNode" }, { "PhoneManager.playLabel", "PlayLabel" },
-		{ "AfurekoListView.dl_scenarioCell", "SerifCell" },
+		{ "AfurekoListView.dl_scenarioCell", "SerifCell" }, { "StoryWordsRecSceneManager.UserCellPref", "Untagged" },
 		{ "StorySelectSceneManager.epImgPref", "Untagged" }, { "StorySelectSceneManager.StorySelectSceneSpacer", "Untagged" },
 		{ "ShopSceneManager.ShopItemPref", "Untagged" }, { "ShopSceneManager.GameFeatNodePref", "Untagged" },
 		{ "WallPaperSceneManager.wallpaper", "Untagged" }, { "SennyuDaysManager.thum", "Untagged" },
@@ -71,6 +71,7 @@ public static class Scenes
 		"MainSceneManager.ProfileViewPanel", "MainSceneManager.DebugLabel", "ShopSceneManager.GoodsPanel",
 		"ShopSceneManager.GoodsDetailPanel", "ShopSceneManager.JewelPurchasePanel", "ShopSceneManager.GameFeatPanel",
 		"MissionPreparationSceneManager.ShowRankingLayer",
+		"StoryWordsRecSceneManager.RecBtn", "AfurekoUplodadView",
 	};
 
 	// Array and list fields, with the length the code's indices need.
