@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
@@ -34,6 +35,9 @@ public static class Scenes
 		{ "ContentsUnlockedScene", new[] { "ContentsUnlockedSceneManager" } },
 		{ "BookletScene", new string[0] },
 	};
+
+	// Scripts that start before the others of their scene, as the project's script execution order has them.
+	static readonly string[] runFirst = { "UserStatusView" };
 
 	// Fields that hold a prefab (instantiated by the code, never live in the scene), with the tag it carries.
 	static readonly Dictionary<string, string> prefabs = new Dictionary<string, string>
@@ -110,7 +114,7 @@ public static class Scenes
 		built.Clear();
 		Engine.BuildScene(() =>
 		{
-			foreach (string className in names)
+			foreach (string className in names.OrderBy(n => Array.IndexOf(runFirst, n) < 0))
 			{
 				Type type = Find(className);
 				if (!built.ContainsKey(type)) Make(null, className, className, type, 0, false);

@@ -285,7 +285,7 @@ public class PanelEpImg : MonoBehaviour {
 
 				if (success) {
 
-					s = "購入すると今すぐ視聴できます\nまた、何度も再生できるようになります\nまた、収録したあなたの声が差し込まれます\nジュエル×5個で" + epNum + "『" + title +"』を購入しまか？";
+					s = "購入すると今すぐ視聴できます\nまた、何度も再生できるようになります\nまた、収録したあなたの声が差し込まれます\nジュエル×5個で" + epNum + "『" + title +"』を購入しますか？";
 
 					manager.alert.ShowMultiAlert (s , (innnerSuccess)=>{
 					

@@ -164,7 +164,6 @@ public class StorySelectSceneManager : MonoBehaviour {
 	private void UnlockTable()
 	{
 		UserStatusView usv = FindObjectOfType<UserStatusView>();
-		usv.InitUserStatusView();
 		int rank = usv.rank;
 
 		List<bool> boolList = SaveDataManager.LoadListValueWithKey<bool>( "B9gG7he7gg" );

@@ -172,7 +172,7 @@ public class StoryTests : GameTest
 		SaveDataManager.SaveIntValueWithKey("userJewel", 6);
 		Do("tap MainSceneManager.ToStoryScene", "wait 3", "tap PanelEpImg[3].TapGrayPanel");
 		Assert.Contains("[ジュエル×5個で購入] [閉じる]", Show());
-		Assert.Contains("ジュエル×5個で第3話『タイトル3』を購入しまか？ [はい] [いいえ]", Do("tap AlertViewControler.OnTrueTap", "show"));
+		Assert.Contains("ジュエル×5個で第3話『タイトル3』を購入しますか？ [はい] [いいえ]", Do("tap AlertViewControler.OnTrueTap", "show"));
 
 		Assert.Contains("alert: 購入しました！ [確認]", Do("tap AlertViewControler.OnTrueTap", "show"));
 		Assert.Equal(1, SaveDataManager.LoadIntValueWithKey("userJewel"));
