@@ -23,7 +23,7 @@ public static class Scenes
 		{ "StoryWordsRecScene", new[] { "StoryWordsRecSceneManager", "AfurekoPanel", "AfurekoListView", "AccountAuthView", "AlertViewControler", "UIRoot" } },
 		{ "MissionPreparationScene", new[] { "MissionPreparationSceneManager", "UserStatusView", "AlertViewControler" } },
 		{ "MissionStageSelectScene", new[] { "MissionStageSelectSceneManager", "UserStatusView", "AlertViewControler" } },
-		{ "MissionPlayScene", new[] { "MissionPlaySceneManager", "PauseGame", "JewelPay", "AlertViewControler", "UIRoot" } },
+		{ "MissionPlayScene", new[] { "MissionPlaySceneManager", "PauseGame", "JewelPay", "AlertViewControler", "UIRoot", "OperatingPanel", "ChanceEffect", "DecelerateEffect", "SmogEffect", "SmogFilter" } },
 		{ "MissionResultScene", new[] { "MissionResultSceneManager", "UserStatusView", "AlertViewControler" } },
 		{ "ShopScene", new[] { "ShopSceneManager", "UserStatusView", "AlertViewControler", "JewelPay" } },
 		{ "PhoneScene", new[] { "PhoneManager", "UserStatusView", "AlertViewControler" } },
@@ -64,6 +64,12 @@ public static class Scenes
 		"AlertViewControler", "AlertViewControler.SingleFrame", "AlertViewControler.MultiFrame", "GlossaryLayerManager",
 		"TitleSceneManager.AddUserPanel", "TitleSceneManager.StartLabel", "TitleSceneManager.ReStartLabel",
 		"TitleSceneManager.Indicator", "TitleSceneManager.LoadingLabel",
+		"MissionPreparationSceneManager.MissionConfigLayer", "MissionPreparationSceneManager.SelectDifficultyLayer",
+		"MissionPreparationSceneManager.EquipListLayer", "MissionPreparationSceneManager.ShowRankingLayer",
+		"MissionStageSelectSceneManager.ShadePanel", "MissionPlaySceneManager.tutorialLayer",
+		"MissionPlaySceneManager.MissionEndPanel", "MissionPlaySceneManager.ScreenMask", "MissionPlaySceneManager.FaceEfffect",
+		"MissionPlaySceneManager.AttractorBoxCamera", "PauseGame.PausePanel", "PauseGame.OperatingPanel",
+		"MissionResultSceneManager.HighScoreLabel", "MissionResultSceneManager.TapTextLabel",
 	};
 
 	// Array fields, with the length the code's indices need.
@@ -72,7 +78,7 @@ public static class Scenes
 		{ "MainSceneManager.BtnMainMenu", 4 }, { "MainSceneManager.BtnSubMenu", 4 },
 		{ "MissionPlaySceneManager.GameBGSprites", 3 }, { "MissionPlaySceneManager.GameBGDtSprites", 3 },
 		{ "MissionPlaySceneManager.Faces", 6 }, { "MissionPlaySceneManager.Eqips", 9 },
-		{ "MissionPlaySceneManager.Barrier", 4 }, { "MissionPlaySceneManager.EXTENTIONS", 4 },
+		{ "MissionPlaySceneManager.Barrier", 4 }, { "MissionPlaySceneManager.EXTENTIONS", 5 },
 		{ "MissionPlaySceneManager.ChFeaverSps", 6 }, { "MissionPlaySceneManager.ChFeaverEffectSps", 6 },
 		{ "MissionPlaySceneManager.SeBtfTapFvs", 12 }, { "MissionPlaySceneManager.SeBtfTaps", 12 },
 		{ "MissionRanking.CharaFaceSPAry", 6 }, { "MissionResultSceneManager.resultBgs", 3 },
@@ -83,6 +89,18 @@ public static class Scenes
 	static readonly Dictionary<string, string> texts = new Dictionary<string, string>
 	{
 		{ "CreditSceneManager.credit", "Credit/credit" },
+	};
+
+	// What a scene or prefab file sets that the code cannot tell: a component's values (name=value), children (/name).
+	static readonly Dictionary<string, string> settings = new Dictionary<string, string>
+	{
+		{ "MissionPlaySceneManager.BtfWhitePref", "ColorTag=CCCS_WHITE" }, { "MissionPlaySceneManager.BtfMothPref", "ColorTag=CCCS_PURPLE" },
+		{ "MissionPlaySceneManager.BtfRedPref", "ColorTag=CCCS_RED" }, { "MissionPlaySceneManager.BtfRainbowPref", "ColorTag=CCCS_RAINBOW" },
+		{ "MissionPlaySceneManager.BtfGreenPref", "ColorTag=CCCS_GREEN" }, { "MissionPlaySceneManager.BtfGoldPref", "ColorTag=CCCS_YELLOW" },
+		{ "MissionPlaySceneManager.BtfKeyPref", "ColorTag=CCCS_WHITE IsKey=True" },
+		{ "MissionPlaySceneManager.tandemObj", "/btf_tandem /moth_tandem" },
+		{ "MissionPlaySceneManager.MissionEndPanel", "/scoreLabel /bg /bonusLabel" },
+		{ "MissionPlaySceneManager.skillProgress", "fillAmount=0" },
 	};
 
 	static readonly Assembly game = typeof(TitleSceneManager).Assembly;
@@ -173,9 +191,25 @@ public static class Scenes
 		go.tag = tag ?? "Untagged";
 		if (owner != null && !prefab) go.transform.parent = owner.transform;
 		if (hidden.Contains(key) || hidden.Contains(type.Name)) go.SetActive(false);
-		if (type == typeof(GameObject)) return go;
-		Component c = Add(go, type);
-		Fill(c, depth + 1, prefab || inPrefab);
-		return c;
+		Component c = type == typeof(GameObject) ? null : Add(go, type);
+		if (c != null) Fill(c, depth + 1, prefab || inPrefab);
+		Settle(go, c, key, depth, prefab || inPrefab);
+		return (object)c ?? go;
+	}
+
+	/// <summary>Gives the object of that field the values and children of the settings table.</summary>
+	static void Settle(GameObject go, Component c, string key, int depth, bool inPrefab)
+	{
+		string set;
+		if (!settings.TryGetValue(key, out set)) return;
+		foreach (string s in set.Split(' '))
+		{
+			string[] kv = s.Split('=');
+			if (s.StartsWith("/")) { Make(go.transform, s.Substring(1), "", typeof(GameObject), depth + 1, inPrefab); continue; }
+			FieldInfo f = c.GetType().GetField(kv[0]);
+			PropertyInfo p = c.GetType().GetProperty(kv[0]);
+			if (f != null) f.SetValue(c, Convert.ChangeType(kv[1], f.FieldType));
+			else p.SetValue(c, Convert.ChangeType(kv[1], p.PropertyType));
+		}
 	}
 }

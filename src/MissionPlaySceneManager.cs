@@ -663,8 +663,7 @@ public class MissionPlaySceneManager : MonoBehaviour {
 				//難易度に応じて錠の発生場所、発生確率を変える
 				if (appearKeyBtfTime >= time && isKeyFly == false){
 					
-					// The white butterfly made above is not destroyed here, so it stays in the
-					// scene along with the key butterfly.
+					Destroy(tmp_btf.gameObject);
 					tmp_btf = Instantiate(BtfKeyPref) as BtfSprite;
 
 		        	tmp_btf.Velocity = new Vector2(vecLow, vecUp);
@@ -792,11 +791,7 @@ public class MissionPlaySceneManager : MonoBehaviour {
 		
 			// フィルター
 			// 装備品　セイブツ耐性
-			if(equipItem != 3){
-				equipItem = 1;
-			}
-			
-			this.SmogFilter.SetInteger("equipItem", equipItem);
+			this.SmogFilter.SetInteger("equipItem", equipItem == 3 ? 3 : 1);
 			
 		}
 	}
@@ -1095,7 +1090,7 @@ public class MissionPlaySceneManager : MonoBehaviour {
 
 		MissionResultSceneManager.difficulty = (int)Difficulty;
 		MissionResultSceneManager.score = score;
-		MissionResultSceneManager.combo = comboCount;
+		MissionResultSceneManager.combo = maxCombo;
 		MissionResultSceneManager.gameOver = true;
 		MissionResultSceneManager.order = (int)CharaSelected;
 		Application.LoadLevel("MissionResultScene");
@@ -1371,7 +1366,7 @@ public class MissionPlaySceneManager : MonoBehaviour {
 
 			MissionResultSceneManager.difficulty = (int)Difficulty;
 			MissionResultSceneManager.score = score;
-			MissionResultSceneManager.combo = comboCount;
+			MissionResultSceneManager.combo = maxCombo;
 			MissionResultSceneManager.gameOver = false;
 			MissionResultSceneManager.order = (int)CharaSelected;
 
@@ -1511,7 +1506,7 @@ public class MissionPlaySceneManager : MonoBehaviour {
 		MusicManager.stopImmediate();
 		MissionResultSceneManager.difficulty = (int)Difficulty;
 		MissionResultSceneManager.score = score;
-		MissionResultSceneManager.combo = comboCount;
+		MissionResultSceneManager.combo = maxCombo;
 		MissionResultSceneManager.gameOver = false;
 		MissionResultSceneManager.order = (int)CharaSelected;
 		Application.LoadLevel("MissionResultScene");

@@ -175,10 +175,8 @@ public class MissionStageSelectSceneManager : MonoBehaviour {
         }
 
         alert.ShowMultiAlert(msg,new AlertViewControler.OnComplete((success) => {
-            // The stamina check runs in the callback whatever the answer, so the refill offer
-            // appears even after the first dialog is declined, and the mission is not started
-            // after a refill; the player must press start again.
-            if (cons > usv.stamina){
+            // The mission is not started after a refill; the player must press start again.
+            if (success && cons > usv.stamina){
                 alert.ShowMultiAlert("スタミナが足りません\nジュエルを1個消費してスタミナを全回復しますか？",new AlertViewControler.OnComplete((success2) => {
                     if (success2){
                         if (usv.jewel >= 1){

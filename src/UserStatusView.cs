@@ -394,9 +394,9 @@ public class UserStatusView : MonoBehaviour
                 "onupdate", "ExpUpdateHandler",
                 "easetype", iTween.EaseType.easeInOutCubic));
 
-            // Overflow experience goes into a recursive call after RankUp. Enough experience for
-            // several ranks therefore gives several rank-ups in a row, and each call recomputes
-            // the limits after rank has changed.
+            // A recursive call after RankUp checks the next rank. Enough experience for several
+            // ranks therefore gives several rank-ups in a row, and each call recomputes the limits
+            // after rank has changed.
             if (new_exp >= 0)
             {
                 // ランクアップ
@@ -405,7 +405,7 @@ public class UserStatusView : MonoBehaviour
                 RankUp();
                 // The recursive call saves experience itself. The return below skips the save here
                 // so it is not written twice.
-                AddExp(new_exp);
+                AddExp(0);
                 expView.fillAmount = 0;
                 return;
             }
