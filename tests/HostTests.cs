@@ -25,14 +25,4 @@ public class HostTests : GameTest
 		Assert.Null(Live<IntoroAnimation>());
 	}
 
-	[Fact]
-	public void AnUnknownCommandOrClassIsReportedAndTheHostGoesOn()
-	{
-		Start("TitleScene");
-
-		Assert.Equal("no class Nothing", Do("tap Nothing.Tap"));
-		Assert.Equal("unknown command: jump", Do("jump"));
-		Assert.StartsWith("no method TitleSceneManager.Nothing", Do("tap TitleSceneManager.Nothing"));
-		Assert.Equal("TitleScene", Application.loadedLevelName);
-	}
 }

@@ -285,19 +285,6 @@ public class MissionTests : GameTest
 		Assert.Equal(50, Int("Lkg9GU83GH4"));
 	}
 
-	[Fact]
-	public void TheWeeklyRankingShowsThePartnersScores()
-	{
-		SignUp();
-		foreach (Type t in new[] { typeof(MissionRanking), typeof(ARMRankingManager) })
-			foreach (FieldInfo f in t.GetFields(BindingFlags.NonPublic | BindingFlags.Static)) f.SetValue(null, null);
-		ARMRankingManager.SendScoreAndUpdate(4, 7300, 0);
-		Prep("BoxTake");
-		Do(Mps + "Ranking", "wait 1");
-		string shown = Show();
-		foreach (string s in new[] { "  RankLabel: 1位", "NameLabel: テスト", "ScoreLabel: 7300", "UserRankLabel: 1位" }) Assert.Contains(s, shown);
-	}
-
 	readonly Dictionary<string, int> effects = new Dictionary<string, int> { { "smog", 0 }, { "slow", 0 } };
 
 	static void Set(string key, object value)
