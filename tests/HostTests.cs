@@ -24,5 +24,4 @@ public class HostTests : GameTest
 		Assert.Equal("TitleScene", Application.loadedLevelName);
 		Assert.Null(Live<IntoroAnimation>());
 	}
-
 }
