@@ -55,7 +55,7 @@ public static class Scenes
 		{ "StorySelectSceneManager.epImgPref", "Untagged" }, { "StorySelectSceneManager.StorySelectSceneSpacer", "Untagged" },
 		{ "ShopSceneManager.ShopItemPref", "Untagged" }, { "ShopSceneManager.GameFeatNodePref", "Untagged" },
 		{ "WallPaperSceneManager.wallpaper", "Untagged" }, { "SennyuDaysManager.thum", "Untagged" },
-		{ "PhoneManager.icon", "Untagged" },
+		{ "PhoneList.icon", "Untagged" },
 		{ "BtfSprite.StrikeParticle", "Untagged" }, { "BtfSprite.ParticleTapEffect", "Untagged" },
 		{ "BtfSprite.ParticleArrow", "Untagged" }, { "BtfSprite.CrashParticle", "Untagged" },
 		{ "BtfSprite.ParticleNegativeEffect", "Untagged" }, { "MissionPlaySceneManager.ParticleArrow", "Untagged" },
