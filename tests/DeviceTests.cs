@@ -106,19 +106,7 @@ public class DeviceTests : GameTest
 	{
 		SignUp();
 		SaveDataManager.SaveIntValueWithKey("GEYEwa8G1e", 1);
-		typeof(GameBillingManager).GetField("ListnersAdded", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 		Do("tap MainSceneManager.ToShopScene", "wait 1");
 		Assert.Equal("ShopScene", Application.loadedLevelName);
-	}
-
-	/// <summary>What the commands print (dialogs, scans, the log).</summary>
-	string Printed(params string[] commands)
-	{
-		TextWriter was = Console.Out;
-		StringWriter o = new StringWriter();
-		Console.SetOut(o);
-		try { Do(commands); }
-		finally { Console.SetOut(was); }
-		return o.ToString();
 	}
 }

@@ -131,15 +131,4 @@ public class GalleryTests : GameTest
 				if (c is T) found.Add((T)c);
 		return found;
 	}
-
-	/// <summary>What the commands print (toasts, dialogs, log).</summary>
-	string Printed(params string[] commands)
-	{
-		TextWriter was = Console.Out;
-		StringWriter o = new StringWriter();
-		Console.SetOut(o);
-		try { Do(commands); }
-		finally { Console.SetOut(was); }
-		return o.ToString();
-	}
 }

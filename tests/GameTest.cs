@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -16,6 +17,8 @@ public abstract class GameTest : IDisposable
 		Environment.SetEnvironmentVariable("GAME_DATA", data);
 		Environment.SetEnvironmentVariable("GAME_NETWORK", null);
 		Engine.Reset();
+		// The billing singleton goes with the reset, so the game registers its listeners again, as at a new start.
+		typeof(GameBillingManager).GetField("ListnersAdded", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 	}
 
 	/// <summary>Starts the program on that scene, as `dotnet run --project host -- scene` does.</summary>
@@ -30,6 +33,17 @@ public abstract class GameTest : IDisposable
 	}
 
 	protected string Show() { return Program.Run("show"); }
+
+	/// <summary>What the game prints (log, toasts, dialogs, opened URLs, scans) while the commands run.</summary>
+	protected string Printed(params string[] commands)
+	{
+		TextWriter was = Console.Out;
+		StringWriter o = new StringWriter();
+		Console.SetOut(o);
+		try { Do(commands); }
+		finally { Console.SetOut(was); }
+		return o.ToString();
+	}
 
 	/// <summary>The live script of that class in the scene.</summary>
 	protected static T Live<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }

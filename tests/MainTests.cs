@@ -222,15 +222,4 @@ public class MainTests : GameTest
 			if (go.GetComponents<infoCellItem>()[0].TitleLabel.text == title) return go.GetComponents<infoCellItem>()[0];
 		return null;
 	}
-
-	/// <summary>What the game prints (opened URLs among it) while the commands run.</summary>
-	string Printed(params string[] commands)
-	{
-		TextWriter was = Console.Out;
-		StringWriter o = new StringWriter();
-		Console.SetOut(o);
-		try { Do(commands); }
-		finally { Console.SetOut(was); }
-		return o.ToString();
-	}
 }

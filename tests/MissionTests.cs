@@ -212,7 +212,6 @@ public class MissionTests : GameTest
 	{
 		SignUp();
 		Set("userJewel", 1);
-		typeof(GameBillingManager).GetField("ListnersAdded", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 		MissionPlaySceneManager m = Round(Prefix.Difficulty.kDifficultyNormal, 1, 1, false);
 		Play(m, () => m.alert.gameObject.activeSelf);
 		Assert.Contains("alert: ジュエル×1個で復帰できます [ジュエル×1個で復帰] [いいえ]", Show());

@@ -100,14 +100,4 @@ public class ShopTests : GameTest
 		Assert.Equal("ShopScene", Application.loadedLevelName);
 		return Live<ShopSceneManager>();
 	}
-
-	string Printed(params string[] commands)
-	{
-		TextWriter was = Console.Out;
-		StringWriter o = new StringWriter();
-		Console.SetOut(o);
-		try { Do(commands); }
-		finally { Console.SetOut(was); }
-		return o.ToString();
-	}
 }
