@@ -141,7 +141,8 @@ public static class Program
 		o.WriteLine("scene: " + Application.loadedLevelName);
 		foreach (GameObject go in Engine.Objects())
 		{
-			UILabel label = go.activeInHierarchy ? go.GetComponents<UILabel>().Length > 0 ? go.GetComponents<UILabel>()[0] : null : null;
+			UILabel[] labels = go.activeInHierarchy ? go.GetComponents<UILabel>() : new UILabel[0];
+			UILabel label = labels.Length > 0 ? labels[0] : null;
 			if (label != null && !string.IsNullOrEmpty(label.text)) o.WriteLine("  " + go.name + ": " + label.text.Replace("\n", "\\n"));
 		}
 		AlertViewControler alert = UnityEngine.Object.FindObjectOfType<AlertViewControler>();
