@@ -132,20 +132,13 @@ public static class PlistParser {
 		return root;
 	}
 
-	// plistの文字列を解析する。読めなければnull
+	// plistの文字列を解析する。空ならnull
 	private static object Parse(string plistText) {
 		if (string.IsNullOrEmpty(plistText)) {
 			return null;
 		}
 		XmlDocument doc = new XmlDocument();
-		// DOCTYPEの外部DTDは読みに行かない
-		doc.XmlResolver = null;
-		try {
-			doc.LoadXml(plistText.TrimStart('\uFEFF'));
-		} catch (XmlException e) {
-			Debug.LogError("plist解析失敗 " + e.Message);
-			return null;
-		}
+		doc.LoadXml(plistText);
 		XmlElement root = doc.DocumentElement;
 		if (root.Name == "plist") {
 			root = FirstElement(root);

@@ -18,7 +18,6 @@ namespace UnityEngine
 		public void SetInteger(string name, int value) { parameters[name] = value; }
 		public void SetFloat(string name, float value) { parameters[name] = value; }
 		public bool GetBool(string name) { object v; return parameters.TryGetValue(name, out v) && v is bool && (bool)v; }
-		public int GetInteger(string name) { object v; return parameters.TryGetValue(name, out v) && v is int ? (int)v : 0; }
 	}
 
 	public class Renderer : Component
@@ -54,10 +53,7 @@ namespace UnityEngine
 
 	public class Collider2D : Behaviour { }
 
-	public class CircleCollider2D : Collider2D
-	{
-		public float radius = 0.5f;
-	}
+	public class CircleCollider2D : Collider2D { }
 
 	public class Camera : Behaviour
 	{

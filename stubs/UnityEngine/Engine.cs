@@ -146,8 +146,7 @@ namespace UnityEngine
 
 		internal static void Register(GameObject go) { objects.Add(go); }
 		/// <summary>The live objects of the scene, in the order they were made.</summary>
-		public static IEnumerable<GameObject> Objects() { return SceneObjects(); }
-		internal static IEnumerable<GameObject> SceneObjects()
+		public static IEnumerable<GameObject> Objects()
 		{
 			foreach (GameObject go in objects.ToArray()) if (!go.destroyed) yield return go;
 		}
@@ -155,7 +154,7 @@ namespace UnityEngine
 		static List<MonoBehaviour> LiveBehaviours()
 		{
 			List<MonoBehaviour> list = new List<MonoBehaviour>();
-			foreach (GameObject go in SceneObjects())
+			foreach (GameObject go in Objects())
 				foreach (Component c in go.Components) if (c is MonoBehaviour && !c.destroyed) list.Add((MonoBehaviour)c);
 			return list;
 		}
@@ -252,14 +251,6 @@ namespace UnityEngine
 		internal static void ScheduleInvoke(MonoBehaviour b, string method, float time)
 		{
 			invokes.Add(new Scheduled { behaviour = b, method = method, at = now + time, frame = Time.frameCount });
-		}
-		internal static void CancelInvoke(MonoBehaviour b, string method)
-		{
-			invokes.RemoveAll(s => s.behaviour == (object)b && (method == null || s.method == method));
-		}
-		internal static bool IsInvoking(MonoBehaviour b, string method)
-		{
-			return invokes.Exists(s => s.behaviour == (object)b && s.method == method);
 		}
 
 		internal static void ScheduleDestroy(Object target, float t)

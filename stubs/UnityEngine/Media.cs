@@ -77,11 +77,10 @@ namespace UnityEngine
 	public class Sprite : Object
 	{
 		public Texture2D texture { get; private set; }
-		public Rect rect { get; private set; }
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, "Sprite"); }
 		internal static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, string name)
 		{
-			return new Sprite { texture = texture, rect = rect, name = name };
+			return new Sprite { texture = texture, name = name };
 		}
 	}
 
@@ -97,11 +96,10 @@ namespace UnityEngine
 		public float length { get { return (float)sampleCount / sampleRate; } }
 		public int samples { get { return sampleCount; } }
 		public int frequency { get { return sampleRate; } }
-		public int channels { get; private set; } = 1;
 
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool _3D, bool stream)
 		{
-			return new AudioClip { name = name, sampleCount = lengthSamples, channels = channels, sampleRate = frequency };
+			return new AudioClip { name = name, sampleCount = lengthSamples, sampleRate = frequency };
 		}
 
 		/// <summary>The silent samples of the clip.</summary>
@@ -121,7 +119,6 @@ namespace UnityEngine
 
 		public bool loop;
 		public float volume = 1f;
-		public bool mute;
 
 		public AudioClip clip
 		{
@@ -172,7 +169,6 @@ namespace UnityEngine
 			position = 0;
 		}
 		public void PlayOneShot(AudioClip clip) { }
-		public void PlayOneShot(AudioClip clip, float volumeScale) { }
 	}
 
 	public class AssetBundle : Object

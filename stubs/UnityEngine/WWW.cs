@@ -18,7 +18,6 @@ namespace UnityEngine
 		public string error { get; private set; }
 		public byte[] bytes { get; private set; }
 		public bool isDone { get { return true; } }
-		public float progress { get { return 1f; } }
 		public string text { get { return bytes == null ? "" : Encoding.UTF8.GetString(bytes); } }
 		public Texture2D texture { get { return Texture2D.FromImage(bytes); } }
 
@@ -90,7 +89,6 @@ namespace UnityEngine
 		}
 
 		public static string UnEscapeURL(string s) { return WebUtility.UrlDecode(s); }
-		public static string EscapeURL(string s) { return WebUtility.UrlEncode(s); }
 		public void Dispose() { }
 	}
 
