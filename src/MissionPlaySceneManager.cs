@@ -1544,6 +1544,7 @@ public class MissionPlaySceneManager : MonoBehaviour {
 			scoreLabel.text = "0000000";
 			skillProgress.fillAmount = 0;
 			isProgressAnimation = false;
+			isFinish = false;
 			
 			GameObject[] objects = GameObject.FindGameObjectsWithTag("Butterfly");
 			foreach (GameObject btf in objects) {

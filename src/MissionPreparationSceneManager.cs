@@ -414,8 +414,7 @@ public class MissionPreparationSceneManager : MonoBehaviour
 		}
 		MissionConfigLayer.gameObject.SetActive (!flag);
 		ShowRankingLayer.SetActive (flag);
-		// The ranking always opens at Easy whatever difficulty is currently selected.
-		if(flag)ShowRankingLayer.GetComponent<MissionRanking>().Init((int)charaSelected,(int)Prefix.Difficulty.kDifficultyEasy);
+		if(flag)ShowRankingLayer.GetComponent<MissionRanking>().Init((int)charaSelected,(int)difficulty);
 	}
 
 	void OnGUI(){

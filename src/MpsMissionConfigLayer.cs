@@ -97,7 +97,7 @@ public class MpsMissionConfigLayer : MonoBehaviour {
         
         // Own ranking score for this character, shown padded to 7 digits, e.g. 1234 becomes
         // 0001234.
-        Hashtable ht = ARMRankingManager.GetMyScore ((int)charaSelected, 0);
+        Hashtable ht = ARMRankingManager.GetMyScore ((int)charaSelected, (int)difficulty);
         int st = int.Parse (ht ["ARMSaveKeyRankingScore"].ToString ());
 
         RankingScoreLabel.text = string.Format ("{0:D7}", st);

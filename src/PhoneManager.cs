@@ -367,6 +367,8 @@ public class PhoneManager : MonoBehaviour {
 		yield return new WaitForSeconds (0.5f);
 		
 		this.reCall = false;
+		// The free first call (its flag not yet set) charged no jewel.
+		bool jewelCharged = SaveDataManager.LoadBoolValueWithKey ("HDGKS7sddf");
 		
 		callObj.SetActive (false);
 		usv.SendUserData();
@@ -395,13 +397,13 @@ public class PhoneManager : MonoBehaviour {
 		string url = RANDOM_PHP_URL + "?kbn=" + kind;
 		WWW www = new WWW (url);
 		yield return www;
-		// Every failure path refunds the same currency (second argument false), shows the network
+		// Every failure path refunds what was charged (second argument false), shows the network
 		// alert and returns to the phone screen.
 		if (www.error != null) {
 			Debug.Log (url + "--" + www.error);
 			alert.ShowSingleAlert("ネットワークに接続できません", (bool a) => {}, "確認");
 			if(isSave) {
-				usv.AddJewel(PHONE_JEWEL, false);
+				if(jewelCharged) usv.AddJewel(PHONE_JEWEL, false);
 			} else {
 				usv.AddGold(PHONE_GOLD, false);
 			}
@@ -419,7 +421,7 @@ public class PhoneManager : MonoBehaviour {
 		if (www.error != null) {
 			alert.ShowSingleAlert("ネットワークに接続できません", (bool a) => {}, "確認");
 			if(isSave) {
-				usv.AddJewel(PHONE_JEWEL, false);
+				if(jewelCharged) usv.AddJewel(PHONE_JEWEL, false);
 			} else {
 				usv.AddGold(PHONE_GOLD, false);
 			}
@@ -440,7 +442,7 @@ public class PhoneManager : MonoBehaviour {
 		if (!validCall) {
 			alert.ShowSingleAlert("ネットワークに接続できません", (bool a) => {}, "確認");
 			if(isSave) {
-				usv.AddJewel(PHONE_JEWEL, false);
+				if(jewelCharged) usv.AddJewel(PHONE_JEWEL, false);
 			} else {
 				usv.AddGold(PHONE_GOLD, false);
 			}

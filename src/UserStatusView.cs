@@ -394,18 +394,18 @@ public class UserStatusView : MonoBehaviour
                 "onupdate", "ExpUpdateHandler",
                 "easetype", iTween.EaseType.easeInOutCubic));
 
-            // A recursive call after RankUp checks the next rank. Enough experience for several
-            // ranks therefore gives several rank-ups in a row, and each call recomputes the limits
-            // after rank has changed.
+            // Overflow experience goes into a recursive call after RankUp. Enough experience for
+            // several ranks therefore gives several rank-ups in a row, and each call recomputes
+            // the limits after rank has changed.
             if (new_exp >= 0)
             {
                 // ランクアップ
-                exp_limit = GetExpLimit();
+                experience = exp_limit;
                 expView.fillAmount = 0;
                 RankUp();
                 // The recursive call saves experience itself. The return below skips the save here
                 // so it is not written twice.
-                AddExp(0);
+                AddExp(new_exp);
                 expView.fillAmount = 0;
                 return;
             }

@@ -106,6 +106,12 @@ public class AccountTests : GameTest
 		record = Assert.Single(Ranking());
 		Assert.Equal(5000, record["ARMSaveKeyRankingScore"]);
 		Assert.Equal(5000, ARMRankingManager.GetMyScore(4, 0)["ARMSaveKeyRankingScore"]);
+
+		// A Normal round ranks under Normal, and shows there with Normal selected.
+		Round(4, 7000, 1);
+		RankingLayer("Normal");
+		Assert.Equal(new[] { "1位 ミツキ 7000" }, Rows());
+		Assert.Equal("0007000", Live<MissionPreparationSceneManager>().MissionConfigLayer.RankingScoreLabel.text);
 	}
 
 	[Fact]
@@ -215,11 +221,13 @@ public class AccountTests : GameTest
 		Do("scene MissionResultScene", "wait 5");
 	}
 
-	// Partner Take's weekly ranking, from the mission preparation screen.
-	void RankingLayer()
+	// Partner Take's weekly ranking at that difficulty (chosen, then the partner picked again), from the mission preparation screen.
+	void RankingLayer(string difficulty = "Easy")
 	{
-		Do("scene MissionPreparationScene", "wait 1", "tap AlertViewControler.OnCloseTap", "tap MissionPreparationSceneManager.CloseMissionConfigLayer",
-			"tap MissionPreparationSceneManager.CharacterSelect BoxTake", "wait 1", "tap MissionPreparationSceneManager.Ranking", "wait 1");
+		const string mps = "tap MissionPreparationSceneManager.";
+		Do("scene MissionPreparationScene", "wait 1", "tap AlertViewControler.OnCloseTap", mps + "CloseMissionConfigLayer", mps + "CharacterSelect BoxTake",
+			"wait 1", mps + "SelectDifficulty", "tap MpsMissionConfigLayer.SetDifficulty" + difficulty, mps + "CloseMissionConfigLayer",
+			mps + "CharacterSelect BoxTake", "wait 1", mps + "Ranking", "wait 1");
 	}
 
 	static string[] Rows()

@@ -213,6 +213,10 @@ public class MainTests : GameTest
 		Do("wait 0.6");
 		Assert.Equal(0.6f, usv.expView.fillAmount, 3);
 		Assert.Equal(30, SaveDataManager.LoadIntValueWithKey("userExp"));
+
+		// 166 passes both 50 and 150: two rank-ups, each raising and refilling stamina.
+		Do("tap UserStatusView.AddExp 136");
+		Assert.Equal("ランク 3 13/13 あと 134 EXP", usv.rankLabel.text + " " + usv.stmCurrent.text + " " + usv.curtExpLabel.text);
 	}
 
 	/// <summary>The notice cell whose title label reads so (the banner's is empty).</summary>

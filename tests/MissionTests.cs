@@ -41,7 +41,7 @@ public class MissionTests : GameTest
 	}
 
 	[Fact]
-	public void ATutorialStepMissedByTheClockIsExplainedAndPlayedAgain()
+	public void ATutorialStepMissedByTheClockIsExplainedAndPlayedAgainEachTime()
 	{
 		SignUp();
 		MissionPlaySceneManager.isStartTutorial = true;
@@ -50,6 +50,8 @@ public class MissionTests : GameTest
 		Pages(m, "mission1", 4);
 		Do("wait 62");
 
+		Pages(m, "mission1_miss", 1);
+		Do("wait 62");
 		Pages(m, "mission1_miss", 1);
 		Assert.Equal("60", m.limitTime.text);
 		Play(m, () => m.tutorialLayer.gameObject.activeSelf, "WHITE");
@@ -339,6 +341,7 @@ public class MissionTests : GameTest
 	void Pages(MissionPlaySceneManager m, string key, int pages)
 	{
 		Do("wait 1");
+		Assert.True(m.tutorialLayer.gameObject.activeSelf);
 		Assert.Equal(key + " 説明1", m.tutorialLayer.tBoxLabel.text);
 		for (int i = 0; i < pages; i++) Do(i == 0 ? "" : "wait 1", "tap TutorialLayer.TboxTap");
 	}
