@@ -16,6 +16,7 @@ public abstract class GameTest : IDisposable
 	{
 		Environment.SetEnvironmentVariable("GAME_DATA", data);
 		Environment.SetEnvironmentVariable("GAME_NETWORK", null);
+		Environment.SetEnvironmentVariable("PHONE_SERVER_SEED", null);
 		Engine.Reset();
 		// The billing singleton goes with the reset, so the game registers its listeners again, as at a new start.
 		typeof(GameBillingManager).GetField("ListnersAdded", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);

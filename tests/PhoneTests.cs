@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Character calls: the phone server (stubs/Server) always picks take's call No.01.</summary>
+/// <summary>Character calls: the phone server (stubs/Server) draws the character and the call, read here from the game's
+/// log.</summary>
 public class PhoneTests : GameTest
 {
 	[Fact]
@@ -13,15 +15,16 @@ public class PhoneTests : GameTest
 		Do("tap PhoneManager.CallBtn");
 		Assert.Contains("DescriptionLabel: 初回無料", Show());
 
-		Do("tap PhoneManager.Accept", "wait 1");
+		(string chara, int index) = Drawn(Printed("tap PhoneManager.Accept", "wait 1"));
 		PhoneCallLayer call = Live<PhoneCallLayer>();
-		Assert.Equal("竹ノ内 司", call.CharaName.text);
 		Assert.Equal("着 信", call.StateLabel.text);
-		Assert.Equal(new List<int> { 0 }, SaveDataManager.LoadListValueWithKey<int>("OGie8Ghbrrtake"));
+		Assert.Equal(new List<int> { index }, SaveDataManager.LoadListValueWithKey<int>("OGie8Ghbrr" + chara));
 		Assert.True(SaveDataManager.LoadBoolValueWithKey("HDGKS7sddf"));
 
 		Do("tap PhoneManager.Call", "tap PhoneCallLayer.PlayPhone");
-		Assert.Equal(new[] { "tel_take_begin_1", "tel_take_1-1", "tel_take_1-2" }, Clips(call, 13));
+		string begin = (string)PlistParser.ParsTelPlayList()[chara][index]["beginning"];
+		string tel = "tel_" + chara + "_" + (index + 1);
+		Assert.Equal(new[] { "tel_" + chara + "_begin_" + begin, tel + "-1", tel + "-2" }, Clips(call, 13));
 		Assert.Equal("終 了", call.StateLabel.text);
 		Do("wait 2");
 		Assert.False(call.gameObject.activeSelf);
@@ -39,13 +42,15 @@ public class PhoneTests : GameTest
 	[Fact]
 	public void ALaterCallCostsAJewelToKeepOr200GoldNotToKeepAndHangsUp()
 	{
+		// A seeded draw (PHONE_SERVER_SEED): the kept call and the gold call are the same call.
+		Environment.SetEnvironmentVariable("PHONE_SERVER_SEED", "17");
 		Phone(jewel: 1, gold: 200);
-		Do("tap PhoneManager.CallBtn", "tap PhoneManager.Accept", "wait 1", "tap PhoneManager.Call",
-			"tap PhoneCallLayer.PlayPhone", "wait 4");
+		(string chara, int index) = Drawn(Printed("tap PhoneManager.CallBtn", "tap PhoneManager.Accept", "wait 1"));
+		Do("tap PhoneManager.Call", "tap PhoneCallLayer.PlayPhone", "wait 4");
 		PhoneCallLayer call = Live<PhoneCallLayer>();
 		Assert.True(call.audio.isPlaying);
 		Assert.Equal(0, SaveDataManager.LoadIntValueWithKey("userJewel"));
-		Assert.Equal(new List<int> { 0 }, SaveDataManager.LoadListValueWithKey<int>("OGie8Ghbrrtake"));
+		Assert.Equal(new List<int> { index }, SaveDataManager.LoadListValueWithKey<int>("OGie8Ghbrr" + chara));
 
 		Do("tap PhoneCallLayer.CallDeclineBtn", "tap PhoneManager.CallDeclineBtn");
 		Assert.False(call.audio.isPlaying);
@@ -56,8 +61,8 @@ public class PhoneTests : GameTest
 		Do("tap PhoneManager.CallBtn", "tap PhoneManager.Decline", "wait 1");
 		Assert.Equal("着 信", call.StateLabel.text);
 		Assert.Equal(0, SaveDataManager.LoadIntValueWithKey("userGold"));
-		Assert.Equal(new List<int> { 0 }, SaveDataManager.LoadListValueWithKey<int>("dxs98HIJ8ftake"));
-		Assert.Equal(new List<int> { 0 }, SaveDataManager.LoadListValueWithKey<int>("OGie8Ghbrrtake"));
+		Assert.Equal(new List<int> { index }, SaveDataManager.LoadListValueWithKey<int>("dxs98HIJ8f" + chara));
+		Assert.Equal(new List<int> { index }, SaveDataManager.LoadListValueWithKey<int>("OGie8Ghbrr" + chara));
 
 		Do("tap PhoneCallLayer.CallDeclineBtn", "tap PhoneManager.CallDeclineBtn", "wait 2", "tap PhoneManager.CallBtn",
 			"tap PhoneManager.Decline");
@@ -119,6 +124,12 @@ public class PhoneTests : GameTest
 		SaveDataManager.SaveIntValueWithKey("userJewel", jewel);
 		SaveDataManager.SaveIntValueWithKey("userGold", gold);
 		Do("tap MainSceneManager.ToPhoneScene", "wait 1");
+	}
+
+	/// <summary>The character and the call index the phone server drew, as PhoneManager logs them.</summary>
+	static (string, int) Drawn(string printed)
+	{
+		return (Regex.Match(printed, "getName: (\\w+)").Groups[1].Value, int.Parse(Regex.Match(printed, "result: (\\d+)").Groups[1].Value));
 	}
 
 	/// <summary>The clips the call plays, in order, over that much game time.</summary>

@@ -154,7 +154,7 @@ public class RecordingTests : GameTest
 	}
 
 	[Fact]
-	public void TheUploadWaitsForEveryLineAndALoginThenSaysItIsDone()
+	public void TheUploadWaitsForEveryLineAndALoginAndIsKeptForAKnownAccountOnly()
 	{
 		StartScene();
 		Do("tap StoryWordsRecSceneUserCell.Tap", "tap StoryWordsRecSceneManager.OnRecButton", "wait 1",
@@ -165,9 +165,30 @@ public class RecordingTests : GameTest
 			"wait 1", "tap StoryWordsRecSceneManager.OnRecButton", "tap AfurekoPanel.MenuButtonUpload");
 		Assert.Contains("alert: アップロードするには\\nログインする必要があります", Show());
 
+		// The dubbing site stand-in keeps an account's uploads beside its files and refuses an unknown account.
+		string kept = AppContext.BaseDirectory;
+		while (!Directory.Exists(Path.Combine(kept, "stubs"))) kept = Path.GetDirectoryName(Path.TrimEndingDirectorySeparator(kept));
+		kept = Path.Combine(kept, "stubs", "Server", "files", "www.dubbing-site.example", "sennyu", "afreco", "u0001");
+		if (Directory.Exists(kept)) Directory.Delete(kept, true);
 		SaveDataManager.SaveStringValueWithKey("afureko_uid", "u0001");
 		Do("tap AlertViewControler.OnTrueTap", "tap AfurekoPanel.MenuButtonUpload", "wait 0.5");
 		Assert.Contains("alert: アップロード完了", Show());
+		Assert.Equal(File.ReadAllBytes(Path.Combine(data, "user_rec", "vc_1-002.wav")), File.ReadAllBytes(Path.Combine(kept, "2.wav")));
+		Assert.True(File.Exists(Path.Combine(kept, "1.wav")));
+
+		SaveDataManager.SaveStringValueWithKey("afureko_uid", "nobody");
+		Do("tap AlertViewControler.OnTrueTap", "tap AfurekoPanel.MenuButtonUpload", "wait 0.5");
+		Assert.Contains("alert: エラー\\n\\nアップロードできませんでした", Show());
+	}
+
+	[Fact]
+	public void WithoutNetworkTheDubbingSiteLoginSaysSo()
+	{
+		StartScene();
+		Environment.SetEnvironmentVariable("GAME_NETWORK", "none");
+		Login("password1");
+		Assert.Contains("alert: エラー\\n\\nネットワークに接続できません", Show());
+		Assert.False(PlayerPrefs.HasKey("afureko_uid"));
 	}
 
 	[Fact]

@@ -3,12 +3,14 @@
 // when that is set (one cloud for several devices, each a GAME_DATA folder), written after every change:
 // { "users": { "<name>": { "id", "password", "fields": {..} } },
 //   "buckets": { "<bucket>": { "<object id>": { "fields": {..}, "bodyType", "body" (base64) } } } }
-// Field values are JSON numbers, strings, booleans and objects; a System.Uri is kept as its string.
+// Field values are JSON numbers, strings, booleans and objects; a System.Uri is kept as its string. Without network
+// (GAME_NETWORK=none, see Application.internetReachability) every call ends with a WebException through its callback.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Net;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 using JsonOrg;
@@ -74,7 +76,11 @@ namespace KiiCorp.Cloud.Storage
 		internal static T Try<T>(Func<T> work, out Exception error)
 		{
 			error = null;
-			try { return work(); }
+			try
+			{
+				if (UnityEngine.Application.internetReachability == UnityEngine.NetworkReachability.NotReachable) throw new WebException("Kii: no network");
+				return work();
+			}
 			catch (Exception e) { error = e; return default(T); }
 		}
 

@@ -1,13 +1,17 @@
 // Stand-in for the game's web servers (asset packs, character talk, diary, notices, goods, the dubbing site, the
 // serial-code check, the phone server's random API). It answers requests sent through http_proxy (absolute form) or
 // with a Host header by serving files/<host>/<path>; repeated slashes count as one; 404 for what isn't there.
-// A URL ending in "/" with a query serves the file named by the query in that folder (random_api/?list -> list).
+// A URL ending in "/" with a query (the phone server's random API) answers one line drawn from the file named by the
+// query in that folder (random_api/?kbn=kind1 -> a line of kbn=kind1); PHONE_SERVER_SEED=<number> makes every draw
+// from that seed, so the same request always gets the same line.
 // Dubbing-site API: <name>.php is the folder of its data; ep and page choose ep<N>-page<M>.json, else id chooses
 // id<X>.json, answered as {"result":{"flg":1,["nextPage":<M+1 if that file exists, else 0>,]"data":<file>}}.
 // login.php answers flg 1 with the nickname and user_code of the line of login.php/accounts.txt
 // (mail<TAB>pass<TAB>nickname<TAB>user_code) that matches, -1 otherwise. uploadAfrec.php takes one recording as the
-// POST body (id, ep and the line's number no in the query), keeps nothing and answers flg 1. At its start it makes
-// the asset packs MainSceneManager checks as sparse blank files. Usage: Server [port (8080)] [folder holding files/].
+// POST body (id, ep and the line's number no in the query) and keeps it as afreco/<id>/<no>.wav beside the site's api
+// folder, answering flg 1, or flg -1 for an id that is no account's user_code or an empty body. Each request is
+// logged with its body's size and the login's pass masked. At its start it makes the asset packs MainSceneManager
+// checks as sparse blank files. Usage: Server [port (8080)] [folder holding files/].
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -87,7 +91,8 @@ public static class WebServer
 					if (l.StartsWith("Content-Length:", StringComparison.OrdinalIgnoreCase)) body = long.Parse(l.Substring(15).Trim());
 				}
 				byte[] buffer = new byte[8192];
-				for (int n; body > 0 && (n = s.Read(buffer, 0, (int)Math.Min(buffer.Length, body))) > 0; ) body -= n;
+				MemoryStream content = new MemoryStream();
+				for (int n; body > 0 && (n = s.Read(buffer, 0, (int)Math.Min(buffer.Length, body))) > 0; body -= n) content.Write(buffer, 0, n);
 				if (target.StartsWith("http://", StringComparison.OrdinalIgnoreCase))
 				{
 					target = target.Substring(7);
@@ -99,8 +104,10 @@ public static class WebServer
 				int q = target.IndexOf('?');
 				string query = q < 0 ? "" : target.Substring(q + 1);
 				string path = Regex.Replace(Uri.UnescapeDataString(q < 0 ? target : target.Substring(0, q)), "/+", "/");
-				int status = Answer(s, req[0] == "HEAD", host, path, query);
-				Console.WriteLine(DateTime.Now.ToString("HH:mm:ss") + " " + req[0] + " http://" + host + path + (q < 0 ? "" : "?" + query) + " " + status);
+				int status = Answer(s, req[0] == "HEAD", host, path, query, content.ToArray());
+				Console.WriteLine(DateTime.Now.ToString("HH:mm:ss") + " " + req[0] + " http://" + host + path
+					+ (q < 0 ? "" : "?" + Regex.Replace(query, "(^|&)pass=[^&]*", "$1pass=***")) + " " + status
+					+ (content.Length > 0 ? " (body " + content.Length + " bytes)" : ""));
 			}
 			catch (Exception e)
 			{
@@ -121,19 +128,30 @@ public static class WebServer
 		return Encoding.ASCII.GetString(b.ToArray());
 	}
 
-	static int Answer(Stream s, bool head, string host, string path, string query)
+	static int Answer(Stream s, bool head, string host, string path, string query, byte[] body)
 	{
 		string[] segs = path.Split('/', StringSplitOptions.RemoveEmptyEntries);
 		if (host == "" || host.Contains("..") || segs.Any(p => p == ".." || p.Contains('\\')) || segs.SkipLast(1).Any(p => api.Contains(p)))
 			return Send(s, head, 404, null, null);
 		string local = Path.Combine(new[] { files, host }.Concat(segs).ToArray());
-		if (segs.Length > 0 && api.Contains(segs[^1])) return Api(s, head, segs[^1], local, query);
-		if (path.EndsWith("/") && query != "")
-			local = query.Contains('/') || query.Contains('\\') || query.Contains("..") ? "" : Path.Combine(local, query);
-		return File.Exists(local) ? Send(s, head, 200, local, null) : Send(s, head, 404, null, null);
+		if (segs.Length > 0 && api.Contains(segs[^1])) return Api(s, head, segs[^1], local, query, body);
+		if (!path.EndsWith("/") || query == "") return File.Exists(local) ? Send(s, head, 200, local, null) : Send(s, head, 404, null, null);
+		local = query.Contains('/') || query.Contains('\\') || query.Contains("..") ? "" : Path.Combine(local, query);
+		string[] lines = File.Exists(local) ? File.ReadAllLines(local).Where(l => l.Trim() != "").ToArray() : new string[0];
+		if (lines.Length == 0) return Send(s, head, 404, null, null);
+		Random draw = int.TryParse(Environment.GetEnvironmentVariable("PHONE_SERVER_SEED"), out int seed) ? new Random(seed) : Random.Shared;
+		return Send(s, head, 200, null, lines[draw.Next(lines.Length)].Trim(), ".txt");
 	}
 
-	static int Api(Stream s, bool head, string name, string dir, string query)
+	// The lines of login.php/accounts.txt in the site's api folder, split at tabs: mail, pass, nickname, user_code.
+	static IEnumerable<string[]> Accounts(string apiDir)
+	{
+		string accounts = Path.Combine(apiDir, "login.php", "accounts.txt");
+		if (!File.Exists(accounts)) return null;
+		return File.ReadAllLines(accounts).Where(l => !l.StartsWith("#")).Select(l => l.Split('\t')).Where(a => a.Length >= 4).ToList();
+	}
+
+	static int Api(Stream s, bool head, string name, string dir, string query, byte[] body)
 	{
 		Dictionary<string, string> q = new Dictionary<string, string>();
 		foreach (string pair in query.Split('&', StringSplitOptions.RemoveEmptyEntries))
@@ -142,18 +160,24 @@ public static class WebServer
 			q[eq < 0 ? pair : pair.Substring(0, eq)] = eq < 0 ? "" : Uri.UnescapeDataString(pair.Substring(eq + 1));
 		}
 		string v(string k) { return q.TryGetValue(k, out string x) ? x : ""; }
-		if (name == "uploadAfrec.php") return Send(s, head, 200, null, "{\"result\":{\"flg\":1}}");
+		if (name == "uploadAfrec.php")
+		{
+			IEnumerable<string[]> accounts = Accounts(Path.GetDirectoryName(dir));
+			if (accounts == null || !accounts.Any(a => a[3] == v("id")) || body.Length == 0 || !int.TryParse(v("no"), out int no) || no < 1)
+				return Send(s, head, 200, null, "{\"result\":{\"flg\":-1}}");
+			string folder = Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(dir)), "afreco", v("id"));
+			Directory.CreateDirectory(folder);
+			File.WriteAllBytes(Path.Combine(folder, no + ".wav"), body);
+			return Send(s, head, 200, null, "{\"result\":{\"flg\":1}}");
+		}
 		if (name == "login.php")
 		{
-			string accounts = Path.Combine(dir, "accounts.txt");
-			if (!File.Exists(accounts)) return Send(s, head, 404, null, null);
-			foreach (string line in File.ReadAllLines(accounts))
-			{
-				string[] a = line.Split('\t');
-				if (a.Length >= 4 && !line.StartsWith("#") && a[0] == v("mail") && a[1] == v("pass"))
+			IEnumerable<string[]> accounts = Accounts(Path.GetDirectoryName(dir));
+			if (accounts == null) return Send(s, head, 404, null, null);
+			foreach (string[] a in accounts)
+				if (a[0] == v("mail") && a[1] == v("pass"))
 					return Send(s, head, 200, null, "{\"result\":{\"flg\":1,\"data\":{\"nickname\":\"" + Uri.EscapeDataString(a[2])
 						+ "\",\"user_code\":\"" + Uri.EscapeDataString(a[3]) + "\"}}}");
-			}
 			return Send(s, head, 200, null, "{\"result\":{\"flg\":-1}}");
 		}
 		bool paged = q.ContainsKey("ep") || q.ContainsKey("page");
@@ -169,11 +193,11 @@ public static class WebServer
 		return Send(s, head, 200, null, "{\"result\":{\"flg\":1" + next + ",\"data\":" + File.ReadAllText(file).Trim() + "}}");
 	}
 
-	static int Send(Stream s, bool head, int status, string file, string json)
+	static int Send(Stream s, bool head, int status, string file, string json, string ext = ".json")
 	{
 		byte[] text = json != null ? Encoding.UTF8.GetBytes(json) : status == 404 ? Encoding.ASCII.GetBytes("Not Found") : null;
 		long length = text != null ? text.Length : new FileInfo(file).Length;
-		string ext = file == null ? (json != null ? ".json" : ".txt") : Path.GetExtension(file).ToLowerInvariant();
+		ext = file == null ? (json != null ? ext : ".txt") : Path.GetExtension(file).ToLowerInvariant();
 		string type = ext switch
 		{
 			".json" => "application/json", ".png" => "image/png", ".zip" => "application/zip", ".mp3" => "audio/mpeg",

@@ -1,5 +1,7 @@
 // Stand-in for the Unity 4 engine (UnityEngine): WWW and WWWForm. http(s) requests go through HttpClient, which
 // honours the http_proxy setting (so the game's host names reach the server stand-in); file:// reads from disk.
+// Without network (GAME_NETWORK=none, see Application.internetReachability) an http(s) request ends with an error and
+// no bytes, as on a device without network.
 // The request completes when the WWW is made, so a coroutine that yields it goes on at the next frame.
 using System;
 using System.Collections;
@@ -29,6 +31,7 @@ namespace UnityEngine
 			try
 			{
 				if (url.StartsWith("file://")) ReadFile(url.Substring("file://".Length));
+				else if (Application.internetReachability == NetworkReachability.NotReachable) throw new WebException("couldn't connect to host");
 				else Request(postData, headers);
 			}
 			catch (Exception e)
