@@ -101,7 +101,7 @@ public class PhoneTests : GameTest
 	}
 
 	[Fact]
-	public void WithoutNetworkNoCallIsMadeAndNothingIsPaid()
+	public void WithoutNetworkNoCallIsMadeAndNothingIsPaidOrRefunded()
 	{
 		SignUp();
 		SaveDataManager.SaveIntValueWithKey("userGold", 200);
@@ -114,6 +114,19 @@ public class PhoneTests : GameTest
 		Assert.False(Live<PhoneManager>().phoneCallLayer.activeSelf);
 		Assert.Equal(200, SaveDataManager.LoadIntValueWithKey("userGold"));
 		Assert.False(SaveDataManager.LoadBoolValueWithKey("HDGKS7sddf"));
+
+		// The network goes in the moment before a free call connects: the call fails and, having charged nothing, refunds nothing.
+		Do("tap AlertViewControler.OnTrueTap", "tap PhoneManager.CancelBtn", "wait 0.5");
+		for (int i = 0; i < 2; i++)
+		{
+			Environment.SetEnvironmentVariable("GAME_NETWORK", null);
+			Do("tap PhoneManager.CallBtn", "tap PhoneManager.Accept");
+			Environment.SetEnvironmentVariable("GAME_NETWORK", "none");
+			Do("wait 1");
+			Assert.EndsWith("alert: ネットワークに接続できません [確認]", Show());
+			Do("tap AlertViewControler.OnTrueTap");
+		}
+		Assert.Equal(0, SaveDataManager.LoadIntValueWithKey("userJewel"));
 	}
 
 	/// <summary>A signed-up player on the phone screen; with jewels or gold, the free first call is used up.</summary>
