@@ -95,6 +95,8 @@ public static class Program
 		int dot = target.LastIndexOf('.');
 		if (dot < 0) throw new HostError("tap Class.Method");
 		string[] named = target.Substring(0, dot).TrimEnd(']').Split('[');
+		// Scripts made in the last frame start before the input reaches them, as in the engine.
+		Engine.StartPending();
 		Component c = Nth(named[0], named.Length > 1 ? int.Parse(named[1]) : 1);
 		string name = target.Substring(dot + 1);
 		foreach (MethodInfo m in c.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance))
@@ -102,7 +104,12 @@ public static class Program
 			ParameterInfo[] ps = m.GetParameters();
 			if (m.Name != name || ps.Length != args.Length) continue;
 			object[] values = new object[ps.Length];
-			for (int i = 0; i < ps.Length; i++) values[i] = Convert.ChangeType(args[i], ps[i].ParameterType);
+			for (int i = 0; i < ps.Length; i++)
+			{
+				Type t = ps[i].ParameterType;
+				try { values[i] = t.IsEnum ? Enum.Parse(t, args[i]) : Convert.ChangeType(args[i], t); }
+				catch (Exception) { throw new HostError("bad argument " + args[i] + " for " + t.Name); }
+			}
 			try { m.Invoke(c, values); }
 			catch (TargetInvocationException e) { Console.WriteLine(e.InnerException); }
 			return;
@@ -123,7 +130,11 @@ public static class Program
 
 	static void Mouse(string className, int n)
 	{
-		Engine.Call(Nth(className, n), "OnMouseDown");
+		Engine.StartPending();
+		Component c = Nth(className, n);
+		// A touch passes through an object whose collider is off.
+		if (Array.Exists(c.GetComponents<Collider2D>(), k => !k.enabled)) throw new HostError(c.name + "'s collider is disabled");
+		Engine.Call(c, "OnMouseDown");
 	}
 
 	/// <summary>The n-th live script of that class (from 1).</summary>

@@ -11,6 +11,7 @@ public class HostTests : GameTest
 		Assert.True(Live<TitleSceneManager>().StartLabel.activeSelf);
 		Assert.False(Live<TitleSceneManager>().ReStartLabel.activeSelf);
 		Assert.StartsWith("scene: TitleScene", Show());
+		Assert.Equal("bad argument many for Int32", Do("tap UserStatusView.AddStamina many"));
 	}
 
 	[Fact]

@@ -1,7 +1,7 @@
 // Stand-in for the Unity 4 engine (UnityEngine): the built-in components the scripts touch (Animator, renderers,
 // particles, colliders, the camera), the debug GUI, the device's vibration and the Java bridge. Nothing is drawn:
-// they keep the values the scripts set. The Animator records its parameters; the methods its clips would call at their
-// end are called by the host's `tap` command.
+// they keep the values the scripts set. The Animator records its parameters and prints the triggers and bools it is
+// set; the methods its clips would call at their end are called by the host's `tap` command.
 using System;
 using System.Collections.Generic;
 
@@ -12,9 +12,13 @@ namespace UnityEngine
 		readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
 		public float speed = 1f;
 
-		public void SetTrigger(string name) { parameters[name] = true; }
+		public void SetTrigger(string name) { parameters[name] = true; Console.WriteLine("[animator] " + gameObject.name + " " + name); }
 		public void ResetTrigger(string name) { parameters[name] = false; }
-		public void SetBool(string name, bool value) { parameters[name] = value; }
+		public void SetBool(string name, bool value)
+		{
+			parameters[name] = value;
+			if (value) Console.WriteLine("[animator] " + gameObject.name + " " + name);
+		}
 		public void SetInteger(string name, int value) { parameters[name] = value; }
 		public void SetFloat(string name, float value) { parameters[name] = value; }
 		public bool GetBool(string name) { object v; return parameters.TryGetValue(name, out v) && v is bool && (bool)v; }

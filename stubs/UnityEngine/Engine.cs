@@ -85,15 +85,8 @@ namespace UnityEngine
 			Time.Set(Time.frameCount + 1, FrameTime * Time.timeScale, Time.timeScale);
 			now += Time.deltaTime;
 			realNow += FrameTime;
-			List<MonoBehaviour> behaviours = LiveBehaviours();
-			foreach (MonoBehaviour b in behaviours)
-			{
-				if (started.Contains(b) || !Runs(b)) continue;
-				started.Add(b);
-				object result = Call(b, "Start");
-				if (result is IEnumerator) StartCoroutine(b, (IEnumerator)result, null);
-			}
-			foreach (MonoBehaviour b in behaviours) if (started.Contains(b) && Runs(b)) Call(b, "Update");
+			StartPending();
+			foreach (MonoBehaviour b in LiveBehaviours()) if (started.Contains(b) && Runs(b)) Call(b, "Update");
 			foreach (Scheduled s in invokes.ToArray())
 			{
 				if (s.frame >= Time.frameCount || s.at > now + 1e-6) continue;
@@ -111,6 +104,18 @@ namespace UnityEngine
 				if (!s.target.destroyed) DestroyNow(s.target);
 			}
 			if (pendingLevel != null) LoadPending();
+		}
+
+		/// <summary>Runs Start on the live scripts that have not started, as the engine does before a frame's input.</summary>
+		public static void StartPending()
+		{
+			foreach (MonoBehaviour b in LiveBehaviours())
+			{
+				if (started.Contains(b) || !Runs(b)) continue;
+				started.Add(b);
+				object result = Call(b, "Start");
+				if (result is IEnumerator) StartCoroutine(b, (IEnumerator)result, null);
+			}
 		}
 
 		public static void Pause(bool paused) { Broadcast("OnApplicationPause", paused); }
