@@ -13,27 +13,27 @@ public static class Scenes
 {
 	public const string First = "IntroScene";
 
-	// The classes that live in each scene, the first being its manager (BookletScene has no script).
+	// The classes that live in each scene, the first being its manager (BookletScene has only its way back).
 	static readonly Dictionary<string, string[]> classes = new Dictionary<string, string[]>
 	{
 		{ "IntroScene", new[] { "IntoroAnimation" } },
 		{ "TitleScene", new[] { "TitleSceneManager", "UserStatusView", "AlertViewControler", "Blinker", "LbTapStart" } },
-		{ "MainScene", new[] { "MainSceneManager", "UserStatusView", "AlertViewControler", "Blinker", "InformationView", "MailView", "GlossaryLayerManager", "InputSerialCodeView", "OpenWebSite", "AddUserPanelManager" } },
-		{ "StorySelectScene", new[] { "StorySelectSceneManager", "UserStatusView", "AlertViewControler" } },
+		{ "MainScene", new[] { "MainSceneManager", "UserStatusView", "AlertViewControler", "Blinker", "InformationView", "MailView", "GlossaryLayerManager", "InputSerialCodeView", "OpenWebSite" } },
+		{ "StorySelectScene", new[] { "StorySelectSceneManager", "UserStatusView", "AlertViewControler", "BtnHome" } },
 		{ "StoryPlayScene", new[] { "StoryPlaySceneManager", "AlertViewControler" } },
-		{ "StoryWordsRecScene", new[] { "StoryWordsRecSceneManager", "AfurekoPanel", "AfurekoListView", "AccountAuthView", "AlertViewControler", "UIRoot" } },
-		{ "MissionPreparationScene", new[] { "MissionPreparationSceneManager", "UserStatusView", "AlertViewControler" } },
-		{ "MissionStageSelectScene", new[] { "MissionStageSelectSceneManager", "UserStatusView", "AlertViewControler" } },
+		{ "StoryWordsRecScene", new[] { "StoryWordsRecSceneManager", "AfurekoPanel", "AfurekoListView", "AccountAuthView", "AlertViewControler", "UIRoot", "BtnSceneChange" } },
+		{ "MissionPreparationScene", new[] { "MissionPreparationSceneManager", "UserStatusView", "AlertViewControler", "BtnHome" } },
+		{ "MissionStageSelectScene", new[] { "MissionStageSelectSceneManager", "UserStatusView", "AlertViewControler", "BtnSceneChange" } },
 		{ "MissionPlayScene", new[] { "MissionPlaySceneManager", "PauseGame", "JewelPay", "AlertViewControler", "UIRoot", "OperatingPanel", "ChanceEffect", "DecelerateEffect", "SmogEffect", "SmogFilter" } },
 		{ "MissionResultScene", new[] { "MissionResultSceneManager", "UserStatusView", "AlertViewControler" } },
-		{ "ShopScene", new[] { "ShopSceneManager", "UserStatusView", "AlertViewControler", "JewelPay" } },
+		{ "ShopScene", new[] { "ShopSceneManager", "UserStatusView", "AlertViewControler" } },
 		{ "PhoneScene", new[] { "PhoneManager", "UserStatusView", "AlertViewControler" } },
-		{ "GalleryScene", new[] { "GallerySceneManager" } },
-		{ "WallPaperScene", new[] { "WallPaperSceneManager" } },
+		{ "GalleryScene", new[] { "GallerySceneManager", "BtnHome" } },
+		{ "WallPaperScene", new[] { "WallPaperSceneManager", "BtnSceneChange" } },
 		{ "SennyuDaysScene", new[] { "SennyuDaysManager", "AlertViewControler" } },
 		{ "CreditScene", new[] { "CreditSceneManager", "BtnHome" } },
 		{ "ContentsUnlockedScene", new[] { "ContentsUnlockedSceneManager" } },
-		{ "BookletScene", new string[0] },
+		{ "BookletScene", new[] { "BtnSceneChange" } },
 	};
 
 	// Scripts that start before the others of their scene, as the project's script execution order has them.
@@ -103,7 +103,9 @@ public static class Scenes
 		{ "CreditSceneManager.Credit", "Credit/credit" },
 	};
 
-	// What a scene or prefab file sets that the code cannot tell: a component's values (name=value), children (/name).
+	// What a scene or prefab file sets that the code cannot tell: a component's values (name=value, a sprite by its name),
+	// children (/name), the scripts the object carries (+Class), the object it sits under (^Class.field), or that it is
+	// another script's object (=Class.field). A scene's own script is keyed Scene.Class.
 	static readonly Dictionary<string, string> settings = new Dictionary<string, string>
 	{
 		{ "MissionPlaySceneManager.BtfWhitePref", "ColorTag=CCCS_WHITE" }, { "MissionPlaySceneManager.BtfMothPref", "ColorTag=CCCS_PURPLE" },
@@ -113,6 +115,16 @@ public static class Scenes
 		{ "MissionPlaySceneManager.tandemObj", "/btf_tandem /moth_tandem" },
 		{ "MissionPlaySceneManager.MissionEndPanel", "/scoreLabel /bg /bonusLabel" },
 		{ "MissionPlaySceneManager.skillProgress", "fillAmount=0" },
+		{ "WallPaperScene.BtnSceneChange", "NextScene=GalleryScene" }, { "BookletScene.BtnSceneChange", "NextScene=GalleryScene" },
+		{ "StoryWordsRecScene.BtnSceneChange", "NextScene=StorySelectScene" },
+		{ "MissionStageSelectScene.BtnSceneChange", "NextScene=MissionPreparationScene" }, { "PhoneManager.BtnHome", "+BtnHome" },
+		{ "ShopGoodsDetail.GoodsPanel", "=ShopSceneManager.GoodsPanel" }, { "ShopSceneManager.JewelPurchasePanel", "+JewelPay" },
+		{ "PhoneManager.phoneListObj", "+PhoneList" }, { "PhoneList.icon", "+ShowPlayList" },
+		{ "MainSceneManager.ProfileViewPanel", "+AddUserPanelManager" }, { "TitleSceneManager.AddUserPanel", "+AddUserPanelManager" },
+		{ "AfurekoPanel.MenuBtn", "sprite2D=btn_afurekoMenu" },
+		{ "MainSceneManager.mailBadgeLabel", "^MainSceneManager.mailBadge" }, { "MailView.BtnLinkLabel", "^MailView.BtnLink" },
+		{ "MainSceneManager.ProgressLabel", "^MainSceneManager.glossaryLayer" },
+		{ "MainSceneManager.FileNumLabel", "^MainSceneManager.glossaryLayer" },
 	};
 
 	static readonly Assembly game = typeof(TitleSceneManager).Assembly;
@@ -134,7 +146,7 @@ public static class Scenes
 			foreach (string className in names.OrderBy(n => Array.IndexOf(runFirst, n) < 0))
 			{
 				Type type = Find(className);
-				if (!built.ContainsKey(type)) Make(null, className, className, type, 0, false);
+				if (!built.ContainsKey(type)) Make(null, className, name + "." + className, type, 0, false);
 			}
 		});
 	}
@@ -193,6 +205,8 @@ public static class Scenes
 			string path;
 			return texts.TryGetValue(key, out path) ? Resources.Load(path) : null;
 		}
+		string set;
+		if (settings.TryGetValue(key, out set) && set.StartsWith("=")) return Field(set.Substring(1));
 		bool component = typeof(Component).IsAssignableFrom(type) && !type.IsAbstract;
 		if (type != typeof(GameObject) && (!component || depth > 3)) return null;
 		string tag;
@@ -223,10 +237,21 @@ public static class Scenes
 		{
 			string[] kv = s.Split('=');
 			if (s.StartsWith("/")) { Make(go.transform, s.Substring(1), "", typeof(GameObject), depth + 1, inPrefab); continue; }
+			if (s.StartsWith("+")) { Fill(Add(go, Find(s.Substring(1))), depth + 1, inPrefab); continue; }
+			object under = s.StartsWith("^") ? Field(s.Substring(1)) : null;
+			if (under != null) { go.transform.parent = (under as GameObject ?? ((Component)under).gameObject).transform; continue; }
 			FieldInfo f = c.GetType().GetField(kv[0]);
 			PropertyInfo p = c.GetType().GetProperty(kv[0]);
-			if (f != null) f.SetValue(c, Convert.ChangeType(kv[1], f.FieldType));
+			if (f != null) f.SetValue(c, f.FieldType == typeof(Sprite) ? Resources.Load<Sprite>(kv[1]) : Convert.ChangeType(kv[1], f.FieldType));
 			else p.SetValue(c, Convert.ChangeType(kv[1], p.PropertyType));
 		}
+	}
+
+	/// <summary>The value of a field (Class.field) of a script already in the scene.</summary>
+	static object Field(string path)
+	{
+		string[] at = path.Split('.');
+		Component owner = built[Find(at[0])];
+		return owner.GetType().GetField(at[1]).GetValue(owner);
 	}
 }

@@ -45,8 +45,9 @@ public class DeviceTests : GameTest
 		string picture = Path.Combine(data, "picked.png");
 		File.WriteAllBytes(picture, new Texture2D(40, 30).EncodeToPNG());
 		string icon = Path.Combine(data, "user_icon.png");
-		Do("tap MainSceneManager.ShowProfileView", "tap AddUserPanelManager.IconChange", "pick " + data + "/missing.png",
-			"wait 1");
+		Do("tap MainSceneManager.ShowProfileView", "input AddUserPanelManager.NameLabel 別名", "tap AddUserPanelManager.OnUserDataInput",
+			"tap AlertViewControler.OnTrueTap", "tap MainSceneManager.ShowProfileView", "tap AddUserPanelManager.IconChange",
+			"pick " + data + "/missing.png", "wait 1");
 		Assert.False(File.Exists(icon));
 
 		Do("tap AddUserPanelManager.IconChange", "pick " + picture, "wait 1");

@@ -15,6 +15,20 @@ public class HostTests : GameTest
 	}
 
 	[Fact]
+	public void EachScenesWayBackLandsInTheSceneItNames()
+	{
+		SignUp();
+		foreach (string way in new[] { "GalleryScene MainScene", "StorySelectScene MainScene", "MissionPreparationScene MainScene",
+			"PhoneScene MainScene", "WallPaperScene GalleryScene", "BookletScene GalleryScene", "StoryWordsRecScene StorySelectScene",
+			"MissionStageSelectScene MissionPreparationScene" })
+		{
+			string[] w = way.Split(' ');
+			Do("scene " + w[0], "wait 1", w[1] == "MainScene" ? "tap BtnHome.Tap" : "tap BtnSceneChange.SceneChange", "wait 1");
+			Assert.Equal(w[1], Application.loadedLevelName);
+		}
+	}
+
+	[Fact]
 	public void TheIntroMovesOnToTheTitle()
 	{
 		Start(Scenes.First);

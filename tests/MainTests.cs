@@ -34,6 +34,9 @@ public class MainTests : GameTest
 
 		Do("wait 0.5");
 		Assert.True(title.AddUserPanel.activeSelf);
+		File.WriteAllBytes(Path.Combine(data, "picked.png"), new Texture2D(40, 30).EncodeToPNG());
+		Do("tap AddUserPanelManager.IconChange", "pick " + data + "/picked.png", "wait 1");
+		Assert.True(File.Exists(Path.Combine(data, "user_icon.png")));
 	}
 
 	[Fact]
@@ -98,6 +101,7 @@ public class MainTests : GameTest
 		Do("tap InformationView.Close", "wait 1", "tap MainSceneManager.ShowProfileView");
 		MainSceneManager main = Live<MainSceneManager>();
 		Assert.True(main.ProfileViewPanel.activeSelf);
+		Assert.Contains("NameLabel: テスト", Show());
 
 		Do("input AddUserPanelManager.NameLabel 新しい名前", "tap AddUserPanelManager.OnUserDataInput", "tap AlertViewControler.OnCloseTap");
 		Assert.Equal("テスト", main.usv.nameLabel.text);

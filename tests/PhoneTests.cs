@@ -73,7 +73,7 @@ public class PhoneTests : GameTest
 		SignUp();
 		SaveDataManager.SaveListValueWithKey("OGie8Ghbrrtake", new List<int> { 2 });
 		SaveDataManager.SaveListValueWithKey("dxs98HIJ8ftake", new List<int> { 0 });
-		Do("tap MainSceneManager.ToPhoneScene", "wait 1", "tap PhoneManager.PhoneListBtn", "tap PhoneManager.ShowPlayLavel 3",
+		Do("tap MainSceneManager.ToPhoneScene", "wait 1", "tap PhoneManager.PhoneListBtn", "tap ShowPlayList[4].Btn",
 			"wait 1");
 		Assert.Contains("listNamae: 竹ノ内 司", Show());
 		List<PhoneListen> rows = Rows();

@@ -107,6 +107,8 @@ public class RecordingTests : GameTest
 	{
 		SaveDataManager.SaveStringValueWithKey("afureko_uid", "u0001");
 		StartScene();
+		Do("tap AfurekoPanel.AppearMenuList");
+		Assert.Equal("btn_afurekoClose", Live<AfurekoPanel>().MenuBtn.sprite2D.name);
 
 		Do("tap AfurekoPanel.MenuButtonScenarioDownload", "wait 0.5");
 		Assert.Contains("TitleLabel: 台本その1", Show());

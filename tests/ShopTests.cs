@@ -57,6 +57,9 @@ public class ShopTests : GameTest
 
 		Do("tap ShopGoodsDetail.Close");
 		Assert.False(shop.GoodsDetailPanel.gameObject.activeSelf);
+		Assert.True(shop.GoodsPanel.activeSelf);
+		Do("tap ShopSceneManager.BtnBack");
+		Assert.True(shop.MainPanel.activeSelf);
 	}
 
 	[Fact]
