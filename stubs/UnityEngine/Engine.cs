@@ -85,8 +85,8 @@ namespace UnityEngine
 			Time.Set(Time.frameCount + 1, FrameTime * Time.timeScale, Time.timeScale);
 			now += Time.deltaTime;
 			realNow += FrameTime;
-			StartPending();
-			foreach (MonoBehaviour b in LiveBehaviours()) if (started.Contains(b) && Runs(b)) Call(b, "Update");
+			List<MonoBehaviour> behaviours = StartPending();
+			foreach (MonoBehaviour b in behaviours) if (started.Contains(b) && Runs(b)) Call(b, "Update");
 			foreach (Scheduled s in invokes.ToArray())
 			{
 				if (s.frame >= Time.frameCount || s.at > now + 1e-6) continue;
@@ -106,16 +106,19 @@ namespace UnityEngine
 			if (pendingLevel != null) LoadPending();
 		}
 
-		/// <summary>Runs Start on the live scripts that have not started, as the engine does before a frame's input.</summary>
-		public static void StartPending()
+		/// <summary>Runs Start on the live scripts that have not started, as the engine does before a frame's input; returns
+		/// the live scripts it went through.</summary>
+		public static List<MonoBehaviour> StartPending()
 		{
-			foreach (MonoBehaviour b in LiveBehaviours())
+			List<MonoBehaviour> behaviours = LiveBehaviours();
+			foreach (MonoBehaviour b in behaviours)
 			{
 				if (started.Contains(b) || !Runs(b)) continue;
 				started.Add(b);
 				object result = Call(b, "Start");
 				if (result is IEnumerator) StartCoroutine(b, (IEnumerator)result, null);
 			}
+			return behaviours;
 		}
 
 		public static void Pause(bool paused) { Broadcast("OnApplicationPause", paused); }
