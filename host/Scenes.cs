@@ -125,6 +125,7 @@ public static class Scenes
 		{ "MainSceneManager.mailBadgeLabel", "^MainSceneManager.mailBadge" }, { "MailView.BtnLinkLabel", "^MailView.BtnLink" },
 		{ "MainSceneManager.ProgressLabel", "^MainSceneManager.glossaryLayer" },
 		{ "MainSceneManager.FileNumLabel", "^MainSceneManager.glossaryLayer" },
+		{ "ShopSceneManager.ScrollView", "^ShopSceneManager.GoodsPanel" },
 	};
 
 	static readonly Assembly game = typeof(TitleSceneManager).Assembly;

@@ -333,7 +333,8 @@ public class ARMRankingManager : MonoBehaviour
 
 	public static string SepareteDate() {
 
-		var dt = DateTime.Today;
+		// 週は月曜日の朝4時から: 4時前はまだ前の日
+		var dt = DateTime.Now.AddHours (-4).Date;
 
 		// 今週の月曜日を調べる
 		var diff = (int)dt.DayOfWeek - 1;

@@ -44,10 +44,12 @@ public class SaveDataTests : GameTest
 	[Fact]
 	public void TheRankingWeekStartsOnMondayAtFour()
 	{
+		DateTime before = DateTime.Now;
 		DateTime start = DateTime.ParseExact(ARMRankingManager.SepareteDate(), "yyyyMMddHHmmss", null);
 
 		Assert.Equal(DayOfWeek.Monday, start.DayOfWeek);
 		Assert.Equal(4, start.Hour);
-		Assert.InRange((DateTime.Today - start.Date).TotalDays, 0, 6);
+		// The week has begun, also on Monday before 4:00 (last Monday's week), and is at most 7 days old.
+		Assert.InRange(start, before.AddDays(-7), DateTime.Now);
 	}
 }

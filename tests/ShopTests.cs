@@ -49,6 +49,7 @@ public class ShopTests : GameTest
 
 		Do("tap ShopItem[2].ShowGoodsDetail");
 		Assert.False(shop.GoodsPanel.activeSelf);
+		Assert.DoesNotContain("ItemName: グッズ1", Show());
 		Assert.Equal("グッズ2の説明", shop.GoodsDetailPanel.description.text);
 		Assert.Equal("2000円", shop.GoodsDetailPanel.price.text);
 		Do("tap ShopGoodsDetail.ToBuy");
@@ -58,8 +59,10 @@ public class ShopTests : GameTest
 		Do("tap ShopGoodsDetail.Close");
 		Assert.False(shop.GoodsDetailPanel.gameObject.activeSelf);
 		Assert.True(shop.GoodsPanel.activeSelf);
+		Assert.Contains("ItemName: グッズ1", Show());
 		Do("tap ShopSceneManager.BtnBack");
 		Assert.True(shop.MainPanel.activeSelf);
+		Assert.DoesNotContain("ItemName: グッズ1", Show());
 	}
 
 	[Fact]
