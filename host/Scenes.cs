@@ -81,6 +81,7 @@ public static class Scenes
 		"MissionPlaySceneManager.MissionEndPanel", "MissionPlaySceneManager.ScreenMask", "MissionPlaySceneManager.FaceEfffect",
 		"MissionPlaySceneManager.AttractorBoxCamera", "PauseGame.PausePanel", "PauseGame.OperatingPanel",
 		"MissionResultSceneManager.HighScoreLabel", "MissionResultSceneManager.TapTextLabel",
+		"BtfSprite.Barrier1", "BtfSprite.Barrier2", "BtfSprite.Barrier3",
 	};
 
 	// Array and list fields, with the length the code's indices need.

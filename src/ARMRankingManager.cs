@@ -285,6 +285,11 @@ public class ARMRankingManager : MonoBehaviour
 				}
 
 				SaveDataManager.SaveDictionaryValueWithKey ("ARMSaveKeyUserCloudData", userLocalData);
+
+				// 順位は新しいスコアで取り直す
+				if (myOrderCacheDic != null) {
+					myOrderCacheDic.Remove (key);
+				}
 			}
 		});
 		

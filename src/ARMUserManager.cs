@@ -193,6 +193,11 @@ public class ARMUserManager :  MonoBehaviour  {
 					FileStream fs = new FileStream(icon, FileMode.Open) ;
 					
 					kiiUserData.UploadBody("image/png", fs , delegate(KiiObject uploadedObj, Exception e) {
+						fs.Close();
+						// 本体のアップロードではフィールドは送られないので、名前は保存する
+						kiiUserData.Save(delegate(KiiObject updatedObj, Exception e2) {
+							return;
+						});
 						if (e != null) {
 							// 送信失敗
 							return;

@@ -81,14 +81,15 @@ public class AccountAuthView : MonoBehaviour {
 
 		//デバッグ時はテスト環境のAPIを使う
 		string url;
+		string mail = WWW.EscapeURL(idTf.text), pass = WWW.EscapeURL(passTf.text);
 		if(Prefix.isDebug)
 		{
-			url = "http://www.dubbing-site.example/sennyu/test_area/api/login.php?mail=" + idTf.text + "&pass=" + passTf.text;
+			url = "http://www.dubbing-site.example/sennyu/test_area/api/login.php?mail=" + mail + "&pass=" + pass;
 		}else{
-			url = "http://www.dubbing-site.example/sennyu/api/login.php?mail=" + idTf.text + "&pass=" + passTf.text;
+			url = "http://www.dubbing-site.example/sennyu/api/login.php?mail=" + mail + "&pass=" + pass;
 		}
 
-		Debug.Log("api " + url.Replace("&pass=" + passTf.text, "&pass=***"));
+		Debug.Log("api " + url.Replace("&pass=" + pass, "&pass=***"));
 
 		LoginMask.SetActive(true);
 

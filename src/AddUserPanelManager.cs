@@ -74,6 +74,7 @@ public class AddUserPanelManager : MonoBehaviour
 						System.IO.File.WriteAllBytes ((appFilePath + fileName), pngData);
 						IconSpfilePath = (appFilePath + fileName);
 				}
+				www.Dispose ();
 		}
 
 		public void ShowUUID ()
@@ -87,6 +88,7 @@ public class AddUserPanelManager : MonoBehaviour
 						(bool success) => {
 								if (success) {
 										// コピーを選んだ場合
+										#if UNITY_ANDROID
 										AndroidJavaClass jc = new AndroidJavaClass ("com.unity3d.player.UnityPlayer");
 										AndroidJavaObject activity = jc.GetStatic<AndroidJavaObject> ("currentActivity");
 										activity.Call ("runOnUiThread", new AndroidJavaRunnable (() => {
@@ -95,6 +97,7 @@ public class AddUserPanelManager : MonoBehaviour
 												clipboard.Call ("setPrimaryClip", clipdata);
 										}));
 										alert.ShowSingleAlert ("クリップボードにコピーしました", null, "確認");
+										#endif
 								}
 						}, "コピーする", "閉じる");
 		}

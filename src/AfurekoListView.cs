@@ -104,6 +104,7 @@ public class AfurekoListView : MonoBehaviour {
     private JsonData downloadDataDic;
     private string appFilePath;
     private bool isDownLoadComp = false;
+    private bool isDownLoadError = false;
 
     private string indexUrl;
 	
@@ -128,6 +129,14 @@ public class AfurekoListView : MonoBehaviour {
 
             //画面閉じる
             CloseView();
+        }
+
+        //DL失敗（リストからもう一度選べる）
+        if (isDownLoadError)
+        {
+            isDownLoadError = false;
+            DownloadMask.SetActive(false);
+            alert.ShowSingleAlert("エラー\n\nダウンロードできませんでした", null, "確認");
         }
 	}
 
@@ -236,6 +245,11 @@ public class AfurekoListView : MonoBehaviour {
                 SetScrollView(jsonData["result"]["data"]);
             }
 
+        }
+        else
+        {
+            WaitingLabel.SetActive(false);
+            alert.ShowSingleAlert("エラー\n\nネットワークに接続できません", null, "確認");
         }
 
         yield return null;
@@ -367,6 +381,10 @@ public class AfurekoListView : MonoBehaviour {
                 }
             }
         }
+        else
+        {
+            alert.ShowSingleAlert("エラー\n\nネットワークに接続できません", null, "確認");
+        }
     }
 	
 	/// <summary>
@@ -456,9 +474,11 @@ public class AfurekoListView : MonoBehaviour {
     {
         if (e.Cancelled)
         {
+            isDownLoadError = true;
         }
         else if (e.Error != null)
         {
+            isDownLoadError = true;
         }
         else
         {

@@ -148,7 +148,10 @@ public class BtfSprite : MonoBehaviour {
 					Destroy(effect, 2.1f);
 				}else{ // 破壊
 					MusicManager.playOneShot("Sounds/SE/SE_M09");
+					// Equipment 4 can break a shield of 2 or 3 at once, so every barrier goes.
 					Barrier1.SetActive(false);
+					Barrier2.SetActive(false);
+					Barrier3.SetActive(false);
 					GameObject effect = Instantiate(CrashParticle, this.transform.position, this.transform.rotation)as GameObject;
 					Destroy(effect, 2.1f);
 				}

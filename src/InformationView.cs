@@ -158,11 +158,12 @@ public class InformationView : MonoBehaviour {
 		DetailText.text = dict.ContainsKey("detail") ? dict["detail"] : string.Empty;
 		DetailBtnLabel.text = dict.ContainsKey("linkText") ? dict["linkText"] : string.Empty;
 
+		// The old image is cleared and its download stopped first so the previous notice's
+		// picture is not shown while loading, nor on a notice without one.
+		DetailImg.sprite2D = null;
+		StopCoroutine ("BannerDL");
 		if (dict.ContainsKey ("image")) {
-			// The old image is cleared first so the previous notice's picture is not shown while
-			// loading.
-			DetailImg.sprite2D = null;
-			StartCoroutine (BannerDL ());
+			StartCoroutine ("BannerDL");
 		}
 
 		if (dict.ContainsKey ("tag")) {

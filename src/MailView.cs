@@ -111,10 +111,10 @@ public class MailView : MonoBehaviour
 		
 		// クエリ実行
 		bucket.Query(query, delegate(KiiQueryResult<KiiObject> result, Exception e) {
+			indicator.SetActive(false);
 			if (e != null) {
 				Debug.Log("err " + e.ToString());
 			} else {
-				indicator.SetActive(false);
 				//クエリ結果の処理
 				SetMailSummary(result);
 			}

@@ -60,6 +60,8 @@ public class MainSceneManager : MonoBehaviour
 	private string persistentDataPath;
 	// DL完了する条件を満たしているかどうか
 	private bool isDownLoadComp;
+	// DLに失敗したかどうか
+	private bool isDownLoadError;
 	// DLチェック回数
 	private int resourceCheckCount = 0;
 	// DLする対象のファイルの名前配列
@@ -266,10 +268,10 @@ public class MainSceneManager : MonoBehaviour
 	private void downloadClient_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
 	{
 		if(e.Cancelled){
-			
+			isDownLoadError = true;
 		} else if (e.Error != null){
 			Debug.Log(string.Empty + e.Error.Message);
-			
+			isDownLoadError = true;
 		} else if(resourceCheckCount + 1 == dlList.Count){
 			// DLが完了した際の処理 : DL完了を設定するフラグをtrueに
 			isDownLoadComp = true;
@@ -302,6 +304,13 @@ public class MainSceneManager : MonoBehaviour
 			// DL完了したらDL完了処理を行う
 			if (isDownLoadComp) {
 				DownloadComp();
+			}
+			// DLに失敗したら同じファイルからやり直す
+			if (isDownLoadError) {
+				isDownLoadError = false;
+				alert.ShowSingleAlert("エラー\n\nダウンロードできませんでした", delegate(bool status) {
+					ResourceDownload();
+				}, "再試行");
 			}
 		}
 

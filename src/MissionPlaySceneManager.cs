@@ -365,7 +365,13 @@ public class MissionPlaySceneManager : MonoBehaviour {
 			return;
 		}
 
-		StartCoroutine("timeCountScheduler");
+		// オープニング中はopeningSchedulerが、フィーバー中はprogressDecreaseが時間を再開する
+		if(OperatingPanel != null){
+			return;
+		}
+		if(!isSkillUsed){
+			StartCoroutine("timeCountScheduler");
+		}
 
 		// 既に終了してる時はappearCountまでスタートしない
 		if(isFinish){

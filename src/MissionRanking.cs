@@ -19,6 +19,7 @@ public class MissionRanking : MonoBehaviour {
 	public GameObject Indicator;
 	
 	int beforeRankingid = 99999;
+	int beforeRank = -1;
 	
 	
 	// Use this for initialization
@@ -40,11 +41,12 @@ public class MissionRanking : MonoBehaviour {
 	*/
 	public void Init(int rankingid,int rank){
 		//一回目はInitしても同じ画像がはいる
-		if(beforeRankingid==rankingid){
+		if(beforeRankingid==rankingid && beforeRank==rank){
 			return;
 		}
 		
 		beforeRankingid = rankingid;
+		beforeRank = rank;
 		
 		CharaFaceSP.sprite2D =CharaFaceSPAry[rankingid-1];
 		
@@ -91,6 +93,9 @@ public class MissionRanking : MonoBehaviour {
 			if (e != null)
 			{
 				Debug.Log("Failed to query " + e.ToString());
+				// 次に開いた時にもう一度取得する
+				Indicator.SetActive(false);
+				beforeRankingid = 99999;
 			}
 			else
 			{

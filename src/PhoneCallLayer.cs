@@ -167,6 +167,7 @@ public class PhoneCallLayer : MonoBehaviour {
 	}
 
 	public void CallDeclineBtn() {
+		CancelInvoke ("PlayAudio");
 		this.isVibrate = false;
 		this.isTalking = false;
 		audio.clip = null;

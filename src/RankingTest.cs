@@ -22,13 +22,11 @@ public class RankingTest : MonoBehaviour
         Debug.Log("GetRanking");
         int rankqingid = 1;
         int rank = 1;
-        // These two clauses are built but never put on the query, so the query returns any 10
-        // objects from the bucket.
         KiiClause clause1 = KiiClause.Equals("ARMSaveKeyRankingRankingID", rankqingid);
         KiiClause clause2 = KiiClause.Equals("ARMSaveKeyRankingRank", rank);
 
         KiiBucket bucket = Kii.Bucket("ranking");
-        KiiQuery query = new KiiQuery();
+        KiiQuery query = new KiiQuery(KiiClause.And(clause1, clause2));
         // The query returns at most 10 objects, and only the first page of results is read.
         query.Limit = 10;
         bucket.Query(query, delegate(KiiQueryResult<KiiObject> list, Exception e)

@@ -206,11 +206,11 @@ public class StoryPlaySceneManager : MonoBehaviour
 					}
 				}
 				
-				// Builds a linear fade across the following seconds. A stop at 15 with a fade of 4
-				// gives 16→0.75, 17→0.5, 18→0.25 and 19→0. Dictionary.Add throws if two fades
-				// claim the same second.
+				// Builds a linear fade from the stop second on. A stop at 15 with a fade of 4 gives
+				// 15→0.75, 16→0.5, 17→0.25 and 18→0, and the music stops at 19. Dictionary.Add
+				// throws if two fades claim the same second.
 				for (int j = 1; j < fadeoutTimePreviousBGM + 1; j++) {
-					bgmVolumeList.Add (previousBGMStopDelay + j, 1f - 1f / fadeoutTimePreviousBGM * j);
+					bgmVolumeList.Add (previousBGMStopDelay + j - 1, 1f - 1f / fadeoutTimePreviousBGM * j);
 				}
 			}
 			
@@ -315,7 +315,8 @@ public class StoryPlaySceneManager : MonoBehaviour
 					
 					Hashtable bgmTimings = bgmTimetable [ii];
 
-					float previousBGMStopDelay = 0f; 
+					// A BGM with no stop after it plays to the end.
+					float previousBGMStopDelay = float.MaxValue; 
 					if(bgmTimings.ContainsKey("PreviousBGMStopDelay"))
 					{
 						previousBGMStopDelay = float.Parse ((string)bgmTimings ["PreviousBGMStopDelay"]);
@@ -351,9 +352,9 @@ public class StoryPlaySceneManager : MonoBehaviour
 
 
 
-					} else if (bgmTimetable [ii].ContainsKey ("IsStartBGM") && !BgmSource.audio.isPlaying && bgmStartDelay <= currentTime && previousBGMStopDelay > currentTime) {
+					} else if (bgmTimetable [ii].ContainsKey ("IsStartBGM") && (!BgmSource.audio.isPlaying || BgmSource.audio.clip != bgmList [(string)bgmTimings ["fileName"]]) && bgmStartDelay <= currentTime && previousBGMStopDelay > currentTime) {
 
-						//BGM終了時間が来ていない、かつ、BGM開始時間が来た、かつ音が鳴っていない
+						//BGM終了時間が来ていない、かつ、BGM開始時間が来た、かつ音が鳴っていないか別のBGMが鳴っている（シーク後）
 						BgmSource.audio.clip = bgmList [(string)bgmTimings ["fileName"]];
 						isBGMCase = true;
 						break;

@@ -171,7 +171,6 @@ public class TitleSceneManager : MonoBehaviour
 						string cmp = SaveDataManager.LoadStringValueWithKey ("talkimage");
 						string version = www.text;
 						if (version != cmp) {
-								SaveDataManager.SaveStringValueWithKey ("talkimage", version);
 								www = new WWW (url + "characterTalk.zip");
 								yield return www;
 								if (www.error == null) {
@@ -186,6 +185,8 @@ public class TitleSceneManager : MonoBehaviour
 												if (IsZipInsideFolder (tmpPath, savePath)) {
 														var fastZip = new ICSharpCode.SharpZipLib.Zip.FastZip ();
 														fastZip.ExtractZip (tmpPath, savePath, "");
+														// 展開できた版だけを記録する（失敗したら次の起動で取り直す）
+														SaveDataManager.SaveStringValueWithKey ("talkimage", version);
 												} else {
 														Debug.Log ("zip entry outside of " + savePath);
 												}
@@ -193,10 +194,11 @@ public class TitleSceneManager : MonoBehaviour
 												Debug.Log (e.ToString ());
 										}
 
-										// characterTalkフォルダのものを移動
-										foreach (var stFilePath in Directory.GetFiles(savePath)) {
-												if (stFilePath.IndexOf ("characterTalk\\") > -1 && stFilePath.IndexOf ("MACOSX") < 0) {
-														var moveFilePath = stFilePath.Replace ("characterTalk\\", "");
+										// characterTalkフォルダのものを移動（展開先ではサブフォルダか、名前に\を含むファイルになる）
+										foreach (var stFilePath in Directory.GetFiles(savePath, "*", SearchOption.AllDirectories)) {
+												var folder = stFilePath.IndexOf ("characterTalk\\") > -1 ? "characterTalk\\" : "characterTalk" + Path.DirectorySeparatorChar;
+												if (stFilePath.IndexOf (folder) > -1 && stFilePath.IndexOf ("MACOSX") < 0) {
+														var moveFilePath = stFilePath.Replace (folder, "");
 														if (File.Exists (moveFilePath)) {
 																File.Delete (moveFilePath);
 														}

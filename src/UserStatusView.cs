@@ -184,9 +184,9 @@ public class UserStatusView : MonoBehaviour
         string str_rank = string.Format("ランク {0:D}", rank);
         rankLabel.text = str_rank;
 
-        // 必要 EXP の表示
+        // 必要 EXP の表示（最大ランクではGetExpLimitが0）
         string str_curt_exp = string.Format("あと {0:D} EXP", exp_limit - experience);
-        curtExpLabel.text = str_curt_exp;
+        curtExpLabel.text = exp_limit > 0 ? str_curt_exp : "最大";
 
         // The stamina cap is 10 plus rank. It has to be set from the rank loaded here, before the
         // bar and the full-stamina check use it.
@@ -667,12 +667,12 @@ public class UserStatusView : MonoBehaviour
 
         TimeSpan span = System.DateTime.Now - backgroundTime;
         // Seconds since the app was paused or quit. If the device clock was moved back, this is
-        // negative, and the arithmetic below then grows recoveryTime.
+        // negative, and nothing is added.
         time = (int)span.TotalSeconds;
         Debug.Log("経過時間を秒で取得 " + time);
 
-        //時間差が0の場合はそのまま
-        if (time == 0)
+        //時間差が0以下の場合はそのまま
+        if (time <= 0)
         {
             return;
         }

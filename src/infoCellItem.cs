@@ -54,6 +54,7 @@ public class infoCellItem : MonoBehaviour
             Sprite sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
             Banner.sprite2D = sprite;
         }
+        www.Dispose();
     }
 
     public void SetLabel(Dictionary<string, string> dict)

@@ -23,6 +23,9 @@ public class AccountTests : GameTest
 		Do("input TitleSceneManager.NameLabel ", "tap TitleSceneManager.OnUserDataInput");
 		Assert.DoesNotContain("alert:", Show());
 
+		// With an icon picked, the icon goes up as the user data's body and the name as its field.
+		File.WriteAllBytes(Path.Combine(data, "picked.png"), new Texture2D(40, 30).EncodeToPNG());
+		Do("tap AddUserPanelManager.IconChange", "pick " + data + "/picked.png", "wait 1");
 		Do("input TitleSceneManager.NameLabel ミツキ", "tap TitleSceneManager.OnUserDataInput");
 		Assert.Contains("alert: ユーザー名は『ミツキ』でよろしいですか？ [はい] [いいえ]", Show());
 		Do("tap AlertViewControler.OnTrueTap", "wait 3");
@@ -97,6 +100,7 @@ public class AccountTests : GameTest
 		Round(4, 2000, 0);
 		KiiObject record = Assert.Single(Ranking());
 		Assert.Equal(3000, record["ARMSaveKeyRankingScore"]);
+		Assert.Equal((1, 3000, true), MyOrder());
 		Assert.Equal("ミツキ", record["ARMSaveKeyNickName"]);
 		Assert.Equal(4, record["ARMSaveKeyRankingRankingID"]);
 		Assert.Equal(0, record["ARMSaveKeyRankingRank"]);
@@ -106,12 +110,19 @@ public class AccountTests : GameTest
 		record = Assert.Single(Ranking());
 		Assert.Equal(5000, record["ARMSaveKeyRankingScore"]);
 		Assert.Equal(5000, ARMRankingManager.GetMyScore(4, 0)["ARMSaveKeyRankingScore"]);
+		Assert.Equal((1, 5000, true), MyOrder());
 
 		// A Normal round ranks under Normal, and shows there with Normal selected.
 		Round(4, 7000, 1);
 		RankingLayer("Normal");
 		Assert.Equal(new[] { "1位 ミツキ 7000" }, Rows());
 		Assert.Equal("0007000", Live<MissionPreparationSceneManager>().MissionConfigLayer.RankingScoreLabel.text);
+
+		// Easy again in the same visit shows Easy's ranking.
+		const string mps = "tap MissionPreparationSceneManager.";
+		Do(mps + "Ranking", mps + "SelectDifficulty", "tap MpsMissionConfigLayer.SetDifficultyEasy", mps + "Ranking", "wait 1");
+		Assert.Equal(new[] { "1位 ミツキ 5000" }, Rows());
+		Assert.Equal("5000", Live<MissionRanking>().UserScoreLabel.text);
 	}
 
 	[Fact]
@@ -126,9 +137,7 @@ public class AccountTests : GameTest
 			Device(second);
 			SignUp("ハル");
 			Round(4, 5000, 0);
-			(int, int, bool) mine = (0, 0, false);
-			ARMRankingManager.GetMyOrder(4, 0, (order, score, ok) => mine = (order, score, ok));
-			Assert.Equal((1, 5000, true), mine);
+			Assert.Equal((1, 5000, true), MyOrder());
 			Assert.Equal(5000, ARMRankingManager.GetMyScore(4, 0)["ARMSaveKeyRankingScore"]);
 
 			Device(data);
@@ -170,6 +179,24 @@ public class AccountTests : GameTest
 
 		Round(4, 1000, 0);
 		Assert.Equal(1000, Assert.Single(Ranking())["ARMSaveKeyRankingScore"]);
+	}
+
+	[Fact]
+	public void ARankingThatCantBeFetchedStopsItsIndicatorAndIsFetchedAtTheNextOpening()
+	{
+		SignUp("ミツキ");
+		Round(4, 3000, 0);
+		Relaunch();
+		Do("tap TitleSceneManager.LabelTouch", "wait 3");
+		Environment.SetEnvironmentVariable("GAME_NETWORK", "none");
+		RankingLayer();
+		Assert.False(Live<MissionRanking>().Indicator.activeSelf);
+		Assert.Empty(Rows());
+
+		Environment.SetEnvironmentVariable("GAME_NETWORK", null);
+		const string mps = "tap MissionPreparationSceneManager.";
+		Do(mps + "Ranking", mps + "Ranking", "wait 1");
+		Assert.Equal(new[] { "1位 ミツキ 3000" }, Rows());
 	}
 
 	[Fact]
@@ -228,6 +255,13 @@ public class AccountTests : GameTest
 		Do("scene MissionPreparationScene", "wait 1", "tap AlertViewControler.OnCloseTap", mps + "CloseMissionConfigLayer", mps + "CharacterSelect BoxTake",
 			"wait 1", mps + "SelectDifficulty", "tap MpsMissionConfigLayer.SetDifficulty" + difficulty, mps + "CloseMissionConfigLayer",
 			mps + "CharacterSelect BoxTake", "wait 1", mps + "Ranking", "wait 1");
+	}
+
+	static (int, int, bool) MyOrder()
+	{
+		(int, int, bool) mine = (0, 0, false);
+		ARMRankingManager.GetMyOrder(4, 0, (order, score, ok) => mine = (order, score, ok));
+		return mine;
 	}
 
 	static string[] Rows()

@@ -74,6 +74,12 @@ public class MainTests : GameTest
 		Assert.False(Cell("お知らせ1").NewIcon.activeSelf);
 		Assert.False(Cell("お知らせ2").NewIcon.activeSelf);
 		Assert.True(Cell("お知らせ3").NewIcon.activeSelf);
+
+		// A notice without an image shows none, not the one opened before.
+		Do("tap infoCellItem[3].TapInfo", "wait 0.1", "tap InformationView.CloseDetailView", "tap infoCellItem[4].TapInfo", "wait 0.1");
+		board = Live<InformationView>();
+		Assert.Equal("お知らせ3の本文", board.DetailText.text);
+		Assert.Null(board.DetailImg.sprite2D);
 	}
 
 	[Fact]

@@ -186,6 +186,13 @@ public class MissionTests : GameTest
 		Play(m, () => Up(b => b.IsKey) != null);
 		foreach (GameObject go in GameObject.FindGameObjectsWithTag("Butterfly"))
 			Assert.NotEqual(Vector2.zero, go.GetComponent<BtfSprite>().Velocity);
+
+		// Headphone 4 breaks a two- or three-layer shield at one touch, and none of its barriers is left shown.
+		m = Round(Prefix.Difficulty.kDifficultyHard, 1, 4, false);
+		BtfSprite shielded = null;
+		Play(m, () => (shielded = Up(b => b.ColorTag == "CCCS_WHITE" && (b.Barrier2.activeSelf || b.Barrier3.activeSelf))) != null, "WHITE");
+		Touch(shielded);
+		Assert.False(shielded.Barrier1.activeSelf || shielded.Barrier2.activeSelf || shielded.Barrier3.activeSelf);
 	}
 
 	[Fact]
@@ -207,6 +214,19 @@ public class MissionTests : GameTest
 		Do(Yes, "wait 2");
 		Assert.Equal("MissionPreparationScene", Application.loadedLevelName);
 		Assert.Equal(1f, Time.timeScale);
+
+		// A pause during the opening leaves the clock to the opening, which starts it once.
+		Do("scene MissionPlayScene", "wait 1", "tap PauseGame.Pause", "wait 1", "tap PauseGame.Pause", "wait 5");
+		Assert.InRange(int.Parse(Live<MissionPlaySceneManager>().limitTime.text), 57, 58);
+
+		// So does a pause in the fever: its clock starts again when the fever ends.
+		m = Live<MissionPlaySceneManager>();
+		Play(m, () => m.ChanceEffect.GetBool("Start") && m.ScreenMask.activeSelf, "WHITE");
+		m.ChanceEffect.ResetTrigger("Start");
+		Do("wait 1", "tap ChanceEffect.CompEffect");
+		time = m.limitTime.text;
+		Do("tap PauseGame.Pause", "tap PauseGame.Pause", "wait 2");
+		Assert.Equal(time, m.limitTime.text);
 	}
 
 	[Fact]
@@ -377,15 +397,21 @@ public class MissionTests : GameTest
 		return null;
 	}
 
-	/// <summary>Touches it with the host's `mouse BtfSprite n`, n counted as the host counts.</summary>
+	/// <summary>Touches the first flying one of that colour.</summary>
 	bool Touch(string colour)
 	{
 		BtfSprite up = Up(b => b.ColorTag == "CCCS_" + colour);
 		if (up == null) return false;
+		Touch(up);
+		return true;
+	}
+
+	/// <summary>Touches it with the host's `mouse BtfSprite n`, n counted as the host counts.</summary>
+	void Touch(BtfSprite up)
+	{
 		List<BtfSprite> live = new List<BtfSprite>();
 		foreach (GameObject go in Engine.Objects()) live.AddRange(go.GetComponents<BtfSprite>());
 		live.Sort((a, b) => b.gameObject.activeInHierarchy.CompareTo(a.gameObject.activeInHierarchy));
 		Do("mouse BtfSprite " + (live.IndexOf(up) + 1));
-		return true;
 	}
 }

@@ -93,6 +93,12 @@ public class RecordingTests : GameTest
 		Assert.True(panel.FooterUI.activeSelf);
 		Assert.False(panel.LoginBtn.activeSelf);
 
+		// A mail and a password with the characters a URL reserves are sent as typed.
+		Do("tap AlertViewControler.OnTrueTap", "tap AfurekoPanel.MenuButtonLogout", "tap AlertViewControler.OnTrueTap", "tap AlertViewControler.OnTrueTap");
+		Login("pass&word #2+", "second+tester@example.com");
+		Assert.Contains("alert: ログイン完了\\n\\n『テスター2』でログインしました", Show());
+		Assert.Equal("u0002", SaveDataManager.LoadStringValueWithKey("afureko_uid"));
+
 		StartScene();
 		Assert.False(Live<AfurekoPanel>().LoginBtn.activeSelf);
 
@@ -137,9 +143,16 @@ public class RecordingTests : GameTest
 		Assert.Contains("alert: 音声を切り替えるにはアフレコデータを", Show());
 		Do("tap AlertViewControler.OnTrueTap");
 
-		Do("tap AfurekoPanel.MenuButtonAfurekoDownload", "wait 0.5", "tap ScenarioCell.Tap", "tap AlertViewControler.OnTrueTap");
-		Until(() => Show().Contains("alert: 『アフレコ再生モードへ切り替える』"));
+		// The second voice can't be written: the download says so and ends, and a second tap fetches it all.
 		string dir = data + "-cache/dl_rec/";
+		Directory.CreateDirectory(dir + "vc_1-002.mp3");
+		Do("tap AfurekoPanel.MenuButtonAfurekoDownload", "wait 0.5", "tap ScenarioCell.Tap", "tap AlertViewControler.OnTrueTap");
+		Until(() => Show().Contains("alert: エラー"));
+		Assert.Contains("alert: エラー\\n\\nダウンロードできませんでした [確認]", Show());
+		Assert.False(Live<AfurekoListView>().DownloadMask.activeSelf);
+		Directory.Delete(dir + "vc_1-002.mp3");
+		Do("tap AlertViewControler.OnTrueTap", "tap ScenarioCell.Tap", "tap AlertViewControler.OnTrueTap");
+		Until(() => Show().Contains("alert: 『アフレコ再生モードへ切り替える』"));
 		Assert.Equal("声の人A", File.ReadAllText(dir + "uNameText_1.txt"));
 		Assert.True(File.Exists(dir + "vc_1-001.mp3") && File.Exists(dir + "vc_1-002.mp3") && File.Exists(dir + "uIconImage_1.png"));
 
@@ -212,9 +225,9 @@ public class RecordingTests : GameTest
 		Start("StoryWordsRecScene");
 	}
 
-	void Login(string password)
+	void Login(string password, string mail = "tester@example.com")
 	{
-		Do("input AccountAuthView.idTf tester@example.com", "input AccountAuthView.passTf " + password,
+		Do("input AccountAuthView.idTf " + mail, "input AccountAuthView.passTf " + password,
 			"tap AccountAuthView.Authentication", "wait 0.5");
 	}
 

@@ -1,5 +1,8 @@
+using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -77,9 +80,9 @@ public class StoryTests : GameTest
 		Assert.Equal("ep2_02", play.audio.clip.name);
 		Assert.Equal("00:02", play.currentTimeLabel.text);
 		Do("wait 3.2");
-		// 最後の行のフェードアウト行でBGMが止まり、声はまだ続く
+		// 最後の行のフェードアウト行でBGMが消え、声はまだ続く
 		Assert.Equal("ep2_03", play.audio.clip.name);
-		Assert.False(play.BgmSource.audio.isPlaying);
+		Assert.Equal(0f, play.BgmSource.audio.volume);
 		Assert.False(Flags("B9gG7he7gg")[1]);
 
 		Do("wait 1");
@@ -230,6 +233,56 @@ public class StoryTests : GameTest
 		Do("wait 2.1");
 		Assert.Equal("ep1_03", play.audio.clip.name);
 	}
+
+	[Fact]
+	public void TheBgmFadesOverItsSecondsTheNextPlaysToTheEndAndASeekTakesTheSectionsBgm()
+	{
+		SignUp();
+		// bgm_1 from 0 s, faded out over 2 s from 2 s; bgm_2 from 5 s with no stop after it
+		Episode(1, Line("ep1_01", "<key>IsStartBGM</key><true/><key>BGMFileName</key><string>bgm_1</string>")
+			+ Line("ep1_02", "<key>IsFadeoutPreviousBGM</key><true/><key>PreviousBGMStopDelay</key><integer>0</integer><key>FadeoutTimePreviousBGM</key><integer>2</integer>")
+			+ Line("ep1_03", "<key>IsStartBGM</key><true/><key>BGMFileName</key><string>bgm_2</string><key>BGMStartDelay</key><string>1</string>"));
+		StoryPlaySceneManager play = Live<StoryPlaySceneManager>();
+		// The scene's music source loops, so a piece outlasts its 2 s placeholder.
+		AudioSource bgm = play.BgmSource.audio;
+		bgm.loop = true;
+
+		Do("wait 1.5");
+		Assert.True(bgm.isPlaying);
+		Assert.Equal(0.5f, bgm.volume);
+		Do("wait 1");
+		Assert.True(bgm.isPlaying);
+		Assert.Equal(0f, bgm.volume);
+		Do("wait 1");
+		Assert.False(bgm.isPlaying);
+		Do("wait 1");
+		Assert.Equal("bgm_2", bgm.clip.name);
+		Assert.True(bgm.isPlaying);
+
+		// 1秒目へ戻すとその区間のBGM
+		Do("tap StoryPlaySceneManager.DragOver");
+		play.SliderThumb.transform.localPosition = new Vector3(-275f + 550f / 6, 0, 0);
+		Do("tap StoryPlaySceneManager.DragOut", "wait 0.1");
+		Assert.Equal("bgm_1", bgm.clip.name);
+		Assert.True(bgm.isPlaying);
+	}
+
+	/// <summary>Plays the episode with these lines in place of its shipped ones, as PlayEpisode does.</summary>
+	void Episode(int ep, string lines)
+	{
+		string file = Path.Combine(AppContext.BaseDirectory, "Resources", "Plists", "episode_" + ep + ".txt"), shipped = File.ReadAllText(file);
+		IDictionary cache = (IDictionary)typeof(PlistParser).GetField("cache", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+		cache.Remove("episode_" + ep);
+		File.WriteAllText(file, "<plist version=\"1.0\"><array>" + lines + "</array></plist>");
+		try { PlayEpisode(ep); }
+		finally
+		{
+			File.WriteAllText(file, shipped);
+			cache.Remove("episode_" + ep);
+		}
+	}
+
+	static string Line(string file, string keys) { return "<dict><key>FileName</key><string>" + file + "</string>" + keys + "</dict>"; }
 
 	/// <summary>StoryPlayScene for that episode as the tile hands it on, after the intro panel was once seen, started
 	/// and played for one second.</summary>

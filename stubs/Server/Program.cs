@@ -157,7 +157,7 @@ public static class WebServer
 		foreach (string pair in query.Split('&', StringSplitOptions.RemoveEmptyEntries))
 		{
 			int eq = pair.IndexOf('=');
-			q[eq < 0 ? pair : pair.Substring(0, eq)] = eq < 0 ? "" : Uri.UnescapeDataString(pair.Substring(eq + 1));
+			q[eq < 0 ? pair : pair.Substring(0, eq)] = eq < 0 ? "" : WebUtility.UrlDecode(pair.Substring(eq + 1));
 		}
 		string v(string k) { return q.TryGetValue(k, out string x) ? x : ""; }
 		if (name == "uploadAfrec.php")

@@ -261,6 +261,11 @@ namespace UnityEngine
 			invokes.Add(new Scheduled { behaviour = b, method = method, at = now + time, frame = Time.frameCount });
 		}
 
+		internal static void CancelInvoke(MonoBehaviour b, string method)
+		{
+			invokes.RemoveAll(s => s.behaviour == b && s.method == method);
+		}
+
 		internal static void ScheduleDestroy(Object target, float t)
 		{
 			destroys.Add(new Scheduled { target = target, at = now + t });

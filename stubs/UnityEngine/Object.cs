@@ -132,6 +132,7 @@ namespace UnityEngine
 			foreach (Coroutine c in coroutines.ToArray()) c.stopped = true;
 		}
 		public void Invoke(string methodName, float time) { Engine.ScheduleInvoke(this, methodName, time); }
+		public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
 	}
 
 	public sealed class GameObject : Object

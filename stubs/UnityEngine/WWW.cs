@@ -91,6 +91,7 @@ namespace UnityEngine
 			return AudioClip.Create(name, AudioClip.PlaceholderSamples, 1, AudioClip.Frequency, threeD, stream);
 		}
 
+		public static string EscapeURL(string s) { return WebUtility.UrlEncode(s); }
 		public static string UnEscapeURL(string s) { return WebUtility.UrlDecode(s); }
 		public void Dispose() { }
 	}
