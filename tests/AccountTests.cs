@@ -12,6 +12,8 @@ using Xunit;
 /// mail.</summary>
 public class AccountTests : GameTest
 {
+	const string mps = "tap MissionPreparationSceneManager.";
+
 	[Fact]
 	public void AFirstLaunchRegistersTheNamedPlayerWithLinkedUserData()
 	{
@@ -119,7 +121,6 @@ public class AccountTests : GameTest
 		Assert.Equal("0007000", Live<MissionPreparationSceneManager>().MissionConfigLayer.RankingScoreLabel.text);
 
 		// Easy again in the same visit shows Easy's ranking.
-		const string mps = "tap MissionPreparationSceneManager.";
 		Do(mps + "Ranking", mps + "SelectDifficulty", "tap MpsMissionConfigLayer.SetDifficultyEasy", mps + "Ranking", "wait 1");
 		Assert.Equal(new[] { "1位 ミツキ 5000" }, Rows());
 		Assert.Equal("5000", Live<MissionRanking>().UserScoreLabel.text);
@@ -194,7 +195,6 @@ public class AccountTests : GameTest
 		Assert.Empty(Rows());
 
 		Environment.SetEnvironmentVariable("GAME_NETWORK", null);
-		const string mps = "tap MissionPreparationSceneManager.";
 		Do(mps + "Ranking", mps + "Ranking", "wait 1");
 		Assert.Equal(new[] { "1位 ミツキ 3000" }, Rows());
 	}
@@ -251,7 +251,6 @@ public class AccountTests : GameTest
 	// Partner Take's weekly ranking at that difficulty (chosen, then the partner picked again), from the mission preparation screen.
 	void RankingLayer(string difficulty = "Easy")
 	{
-		const string mps = "tap MissionPreparationSceneManager.";
 		Do("scene MissionPreparationScene", "wait 1", "tap AlertViewControler.OnCloseTap", mps + "CloseMissionConfigLayer", mps + "CharacterSelect BoxTake",
 			"wait 1", mps + "SelectDifficulty", "tap MpsMissionConfigLayer.SetDifficulty" + difficulty, mps + "CloseMissionConfigLayer",
 			mps + "CharacterSelect BoxTake", "wait 1", mps + "Ranking", "wait 1");
