@@ -902,7 +902,7 @@ public class MissionPlaySceneManager : MonoBehaviour {
 				// Gauge gain is point / 5 * 0.008, so 43 points adds 0.0688. It is added to the
 				// current fill, not to a pending target, so taps made during one animation do not
 				// stack.
-				skillComparisonTarget = skillProgress.fillAmount + (((float)1)* (float)point / (float)5) * 0.008f;
+				skillComparisonTarget = skillProgress.fillAmount + (point / 5f) * SkillAdjustment;
 				if (isProgressAnimation == false) {
 					isProgressAnimation = true;
 					StartCoroutine(SkillProgressAnimation());
@@ -1266,7 +1266,7 @@ public class MissionPlaySceneManager : MonoBehaviour {
 		if (isSkillUsed == false && isFinish == false){
 			// addScore/5 is integer division, so amounts under 5 add nothing and 7 adds the same
 			// as 5. Example: 300 gives 60 * 0.008 = 0.48.
-			float fill = addScore/5 * 0.008f;
+			float fill = addScore/5 * SkillAdjustment;
 
 			// 装備品　フィーバーサポーター
 			if(equipItem == 7){
