@@ -463,7 +463,7 @@ public class MissionPlaySceneManager : MonoBehaviour {
 		MusicManager.play("Sounds/BGM/BGM_M1", 0, 0);
 
 		// 制限時間
-		time = 60;
+		time = LIMIT_TIME;
 		if (equipItem == 8) {
 			// Equipment 8 gives a 63 s round.
 			time += 3;
@@ -840,7 +840,7 @@ public class MissionPlaySceneManager : MonoBehaviour {
 
 			// Each cleared butterfly scores adv * (5 + comboCount). The combo is not increased,
 			// and the height bonus from a tap does not apply.
-			destroyScore = destroyScore + (int)(adv * (5 + comboCount));
+			destroyScore = destroyScore + (int)(adv * (POINT + comboCount));
 
 			if(btf.GetComponent<BtfSprite>().IsKey == true){
 
@@ -890,7 +890,7 @@ public class MissionPlaySceneManager : MonoBehaviour {
             xeffi *= 30;
 			// Example: a butterfly tapped at y = 0 gives xeffi = |0 - (-6)| / 5 * 30 = 36. With
 			// comboCount 2 and adv 1 that is (5 + 2 + 36) = 43 points. Higher taps score more.
-			int point = (int)((5 + comboCount + xeffi) * adv);
+			int point = (int)((POINT + comboCount + xeffi) * adv);
 			
 			// 現状のスコアを表示ラベルに反映する。
 			score = score + point;
