@@ -1437,17 +1437,17 @@ public class MissionPlaySceneManager : MonoBehaviour {
 
 		// Box-open count. It is saved before the flag list, and the entry at index 18 is set only
 		// on exactly the tenth opening.
-		int c = SaveDataManager.LoadIntValueWithKey ("zAt3ge7g") + 1;
-		SaveDataManager.SaveIntValueWithKey ("zAt3ge7g", c);
+		int boxOpenCount = SaveDataManager.LoadIntValueWithKey ("zAt3ge7g") + 1;
+		SaveDataManager.SaveIntValueWithKey ("zAt3ge7g", boxOpenCount);
 		
-		List<bool> rArr = SaveDataManager.LoadListValueWithKey<bool>("JFJFJu73");
+		List<bool> bookletConditions = SaveDataManager.LoadListValueWithKey<bool>("JFJFJu73");
 		// 禁じられた箱回数
-		if (c == 10) {
+		if (boxOpenCount == 10) {
 			//シールド　あなたのカギ
-			rArr[18] = true;	
+			bookletConditions[18] = true;	
 		}
 
-		SaveDataManager.SaveListValueWithKey("JFJFJu73", rArr);
+		SaveDataManager.SaveListValueWithKey("JFJFJu73", bookletConditions);
 		
 
 		// ユーザ画像のアニメーションoff
