@@ -39,7 +39,7 @@ public class AlertViewControler : MonoBehaviour {
 	public void CloseAlestView()
 	{
 		tw = TweenAlpha.Begin(Shade.gameObject, 0.15f,0f);
-		TweenAlpha s=TweenAlpha.Begin(Alert,0.01f,0f);
+		TweenAlpha.Begin(Alert,0.01f,0f);
 		SingleFrame.SetActive(false);
 		MultiFrame.SetActive(false);
 		
@@ -93,7 +93,7 @@ public class AlertViewControler : MonoBehaviour {
 		
 		Shade.alpha = 0.01f;
 		Alert.GetComponent<UI2DSprite>().alpha=0;
-		Alert.transform.transform.localScale = new Vector3(1.1f,1.1f,1.1f);
+		Alert.transform.localScale = new Vector3(1.1f,1.1f,1.1f);
 		
 		TweenAlpha.Begin(Shade.gameObject, 0.15f,0.7f);
 		TweenAlpha.Begin(Alert,0.15f,1f);
