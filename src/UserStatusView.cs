@@ -506,8 +506,8 @@ public class UserStatusView : MonoBehaviour
         for (int i = 0; i < exptable.Count; i++)
         {
 
-            int data = exptable[i];
-            if (experience < data)
+            int threshold = exptable[i];
+            if (experience < threshold)
             {
                 // Rank is one more than the index of the first threshold that experience has not
                 // reached. For a table of 100 and 250, 150 experience gives rank 2.
@@ -560,8 +560,8 @@ public class UserStatusView : MonoBehaviour
         List<int> exptable = PlistParser.ParseExpTable();
         for (int i = 0; i < exptable.Count; i++)
         {
-            int data = exptable[i];
-            if (data > experience)
+            int threshold = exptable[i];
+            if (threshold > experience)
             {
                 if (i == 0)
                 {
@@ -569,8 +569,8 @@ public class UserStatusView : MonoBehaviour
                 }
                 // Returns the threshold already passed. Below the first threshold, and above the
                 // last one, the result is 0.
-                data = exptable[i - 1];
-                return data;
+                threshold = exptable[i - 1];
+                return threshold;
             }
         }
         return 0;
