@@ -658,7 +658,7 @@ public class UserStatusView : MonoBehaviour
         }
 
 
-        DateTime backgroundTime = new DateTime();
+        DateTime backgroundTime;
         // The time was written with DateTime.ToString() under the current culture, so parsing
         // depends on the same culture being in effect when the app resumes.
         backgroundTime = DateTime.Parse(timestring);
