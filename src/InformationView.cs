@@ -123,7 +123,7 @@ public class InformationView : MonoBehaviour {
 
 		float h = 118f;
 
-		List<string> sArr = SaveDataManager.LoadListValueWithKey<string> ("info_already");
+		List<string> readTags = SaveDataManager.LoadListValueWithKey<string> ("info_already");
 
 		for (int i = 0; i < infoTextArr.Count; i++) {
 			GameObject go = NGUITools.AddChild (ScrollView, InfoTextPref);
@@ -131,7 +131,7 @@ public class InformationView : MonoBehaviour {
 			go.GetComponent<infoCellItem> ().SetLabel (infoTextArr [i]);
 
 			// A notice gets the "new" badge only if it has a tag not yet stored in the read list.
-			if (infoTextArr[i].ContainsKey("tag") && !sArr.Contains(infoTextArr[i]["tag"])) {
+			if (infoTextArr[i].ContainsKey("tag") && !readTags.Contains(infoTextArr[i]["tag"])) {
 				go.GetComponent<infoCellItem> ().ShowNewIcon ();
 			}
 
@@ -167,14 +167,14 @@ public class InformationView : MonoBehaviour {
 		}
 
 		if (dict.ContainsKey ("tag")) {
-			string str = dict ["tag"];
+			string tag = dict ["tag"];
 
-			List<string> sArr = SaveDataManager.LoadListValueWithKey<string> ("info_already");
+			List<string> readTags = SaveDataManager.LoadListValueWithKey<string> ("info_already");
 
 			// Opening a notice marks its tag as read once; duplicates are never added.
-			if (!sArr.Contains (str)) {
-				sArr.Add (dict["tag"]);
-				SaveDataManager.SaveListValueWithKey<string> ("info_already", sArr);
+			if (!readTags.Contains (tag)) {
+				readTags.Add (dict["tag"]);
+				SaveDataManager.SaveListValueWithKey<string> ("info_already", readTags);
 			}
 		}
 
