@@ -63,9 +63,9 @@ public class MailView : MonoBehaviour
 		indicator.SetActive(true);
 		gameObject.SetActive(true);
 		
-		GameObject[] obj = GameObject.FindGameObjectsWithTag("InfoCellItem");
-		foreach (GameObject o in obj) {
-			GameObject.Destroy(o);
+		GameObject[] cells = GameObject.FindGameObjectsWithTag("InfoCellItem");
+		foreach (GameObject cell in cells) {
+			GameObject.Destroy(cell);
 		}
 		
 
