@@ -243,9 +243,9 @@ public class MailView : MonoBehaviour
 			manager.SetMailBadge();
 			
 			// 送られてくるお知らせに付与情報がある場合は、獲得処理を行う
-			int jewel = (dataDic.Has("ARMSaveKeyMailDataDicJewel")) ? dataDic.GetInt("ARMSaveKeyMailDataDicJewel") : 0;
-			jewel += (dataDic.Has("ARMSaveKeyMailDataDicGold")) ? dataDic.GetInt("ARMSaveKeyMailDataDicGold") : 0;
-			if (jewel > 0) {
+			int reward = (dataDic.Has("ARMSaveKeyMailDataDicJewel")) ? dataDic.GetInt("ARMSaveKeyMailDataDicJewel") : 0;
+			reward += (dataDic.Has("ARMSaveKeyMailDataDicGold")) ? dataDic.GetInt("ARMSaveKeyMailDataDicGold") : 0;
+			if (reward > 0) {
 				ReceivedReward(dataDic);
 			}
 		}
