@@ -329,11 +329,11 @@ public class MailView : MonoBehaviour
 		MusicManager.playOneShot("Sounds/SE/SE_02");
 		DetailPanel.SetActive(false);
 
-		string DetailBtnAlertLabel = detailDict.GetString("ARMSaveKeyMailDataDicAlertText");
-		DetailBtnAlertLabel = DetailBtnAlertLabel.Replace("safari", "ブラウザ");
-		DetailBtnAlertLabel = DetailBtnAlertLabel.Replace("Safari", "ブラウザ");
+		string alertText = detailDict.GetString("ARMSaveKeyMailDataDicAlertText");
+		alertText = alertText.Replace("safari", "ブラウザ");
+		alertText = alertText.Replace("Safari", "ブラウザ");
 		
-		alert.ShowMultiAlert(DetailBtnAlertLabel, delegate(bool success) {
+		alert.ShowMultiAlert(alertText, delegate(bool success) {
 			// アラートで「はい」が押されたか
 			if (success) {
 				// Web遷移
