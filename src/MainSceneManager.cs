@@ -512,9 +512,9 @@ public class MainSceneManager : MonoBehaviour
 		yield return www;
 		
 		if (www.error == null) {
-			string get = www.text;
-			string cmp = SaveDataManager.LoadStringValueWithKey("mmmoiG8d88");
-			if (get != cmp) {
+			string latestUpdate = www.text;
+			string seenUpdate = SaveDataManager.LoadStringValueWithKey("mmmoiG8d88");
+			if (latestUpdate != seenUpdate) {
 				daysBadge.SetActive(true);
 			}
 		} else {
