@@ -362,8 +362,8 @@ public class MainSceneManager : MonoBehaviour
 		
 		// ホーム画面に戻ってきた時に電話機能をお試しさせる。
 		int isOpenedMIssion1 = SaveDataManager.LoadIntValueWithKey("GEYEwa8G1e");	// ミッション1クリア状態チェック
-		bool phone = SaveDataManager.LoadBoolValueWithKey("8gjOH83lei");	// おためし電話アニメーションが表示されたかどうか
-		if (!phone && isOpenedMIssion1 > 0) {
+		bool isFreePhoneShown = SaveDataManager.LoadBoolValueWithKey("8gjOH83lei");	// おためし電話アニメーションが表示されたかどうか
+		if (!isFreePhoneShown && isOpenedMIssion1 > 0) {
 			SaveDataManager.SaveBoolValueWithKey("8gjOH83lei", true);	// 電話機能をお試しを行ったことにする
 			
 			Invoke("ShowFreePhoneAlert", 2.6f);
