@@ -67,7 +67,7 @@ public class PanelEpImg : MonoBehaviour {
 
 		// The hide call that removeStoryDetail sends to all panels also reaches this one, and this
 		// flag makes that one hide a no-op so its own detail stays open.
-		isTmpFlg = true;
+		skipNextHide = true;
 
 		manager.removeStoryDetail();
 
@@ -77,9 +77,9 @@ public class PanelEpImg : MonoBehaviour {
 
 	public void HideStoryDetail ()
 	{
-		if(isTmpFlg)
+		if(skipNextHide)
 		{
-			isTmpFlg = false;
+			skipNextHide = false;
 			return;
 		}
 
@@ -94,7 +94,7 @@ public class PanelEpImg : MonoBehaviour {
 	}
 
 	bool isTap = true;
-	bool isTmpFlg = false;
+	bool skipNextHide = false;
 
 	public void ToStoryScene()
 	{
