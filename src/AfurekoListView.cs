@@ -182,8 +182,8 @@ public class AfurekoListView : MonoBehaviour {
         {
             Icon.sprite2D = afureko_rec;
             favTitleLabel.text = "お気に入りアフレコ一覧";
-            Line1.color = (Color)new Color32(49, 133, 199, 255);
-            Line2.color = (Color)new Color32(49, 133, 199, 255);
+            Line1.color = new Color32(49, 133, 199, 255);
+            Line2.color = new Color32(49, 133, 199, 255);
             WaitingLabel.GetComponent<UILabel>().text = "アフレコ一覧を取得しています...";
 
 
@@ -198,8 +198,8 @@ public class AfurekoListView : MonoBehaviour {
         {
             Icon.sprite2D = afureko_book;
             favTitleLabel.text = "お気に入り台本一覧";
-            Line1.color = (Color)new Color32(245, 189, 60, 255);
-            Line2.color = (Color)new Color32(245, 189, 60, 255);
+            Line1.color = new Color32(245, 189, 60, 255);
+            Line2.color = new Color32(245, 189, 60, 255);
             WaitingLabel.GetComponent<UILabel>().text = "台本一覧を取得しています...";
 
 
