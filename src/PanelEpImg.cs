@@ -26,7 +26,7 @@ public class PanelEpImg : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		manager = FindObjectOfType<StorySelectSceneManager>() as StorySelectSceneManager;
+		manager = FindObjectOfType<StorySelectSceneManager>();
 	}
 	
 	// Update is called once per frame
