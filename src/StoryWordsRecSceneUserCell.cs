@@ -76,11 +76,11 @@ public class StoryWordsRecSceneUserCell : MonoBehaviour
 						TweenAlpha.Begin (RecMode, 0.2f, 1f);              
 						isRecMode = true;
 						
-						Dictionary<int,List<string>> akylist = SaveDataManager.LoadDictionaryValueWithKey<int,List<string>> ("afureko_serif");
-						if (akylist.Count != 0) {
-								int reknum = StoryWordsRecSceneManager.epIndex - 1;
-								if (akylist.ContainsKey (reknum)) {
-										List<string> words = akylist [reknum];
+						Dictionary<int,List<string>> afrecSerif = SaveDataManager.LoadDictionaryValueWithKey<int,List<string>> ("afureko_serif");
+						if (afrecSerif.Count != 0) {
+								int epKey = StoryWordsRecSceneManager.epIndex - 1;
+								if (afrecSerif.ContainsKey (epKey)) {
+										List<string> words = afrecSerif [epKey];
 										if (_curtWord > 0 && words.Count >= _curtWord) {
 												WordBoard.GetComponent<TweenAlpha> ().ResetToBeginning ();
 												WordBoard.GetComponent<TweenAlpha> ().PlayForward ();
@@ -154,11 +154,11 @@ public class StoryWordsRecSceneUserCell : MonoBehaviour
 
 		
 						Icon.sprite2D = manager.FavIcon;
-						int eppy = StoryWordsRecSceneManager.epIndex;
+						int ep = StoryWordsRecSceneManager.epIndex;
 						string numPadded = string.Format ("{0:D3}", _curtWord);
 
 						//今回の収録ファイルを探しに行く
-						string soundURL = Application.temporaryCachePath + "/dl_rec/vc_" + eppy + "-" + numPadded + ".mp3";
+						string soundURL = Application.temporaryCachePath + "/dl_rec/vc_" + ep + "-" + numPadded + ".mp3";
 
 				
 						Debug.Log ("path " + soundURL);
@@ -178,10 +178,10 @@ public class StoryWordsRecSceneUserCell : MonoBehaviour
 						} else {
 								Icon.sprite2D = DefaultUserIcon;
 						}
-						string path2 = (Application.persistentDataPath + "/user_rec/" + fileName + ".wav");
-						if (File.Exists (path2)) {
+						string recPath = (Application.persistentDataPath + "/user_rec/" + fileName + ".wav");
+						if (File.Exists (recPath)) {
 				
-								StartCoroutine (SetRecFileTime (path2));
+								StartCoroutine (SetRecFileTime (recPath));
 						
 						} else {
 								recText.color = UserColor.uRed;
