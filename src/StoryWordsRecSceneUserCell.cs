@@ -38,9 +38,9 @@ public class StoryWordsRecSceneUserCell : MonoBehaviour
 
 		}
 
-		public void SetData (string text, string reverb, int curtWord, bool isFavPlay)
+		public void SetData (string file, string reverb, int curtWord, bool isFavPlay)
 		{
-				fileName = text;
+				fileName = file;
 				_reverb = reverb;
 				_curtWord = curtWord;
 				this.SetFavPanel (isFavPlay);
