@@ -106,7 +106,7 @@ public class StorySelectSceneManager : MonoBehaviour {
 		//ストーリー情報を取得する
 		List<Dictionary<string, string>> resultDataList = PlistParser.ParsStoryInfoData();
 
-		List<bool> boolList = SaveDataManager.LoadListValueWithKey<bool>("B9gG7he7gg");
+		List<bool> playedList = SaveDataManager.LoadListValueWithKey<bool>("B9gG7he7gg");
 
 		GameObject storySelectList = NGUITools.AddChild(ScrollView, StorySelectSceneSpacer);
 		storySelectList.transform.localPosition = new Vector2(0.0f, 0.0f);
@@ -128,7 +128,7 @@ public class StorySelectSceneManager : MonoBehaviour {
 			// 初期化処理を呼ぶ
 			epImg.SetEpImg( i ) ;
 
-			if(!boolList[i])
+			if(!playedList[i])
 			{
 				epImg.iconNew.SetActive(true);
 			}
@@ -166,7 +166,7 @@ public class StorySelectSceneManager : MonoBehaviour {
 		UserStatusView usv = FindObjectOfType<UserStatusView>();
 		int rank = usv.rank;
 
-		List<bool> boolList = SaveDataManager.LoadListValueWithKey<bool>( "B9gG7he7gg" );
+		List<bool> playedList = SaveDataManager.LoadListValueWithKey<bool>( "B9gG7he7gg" );
 
 		bool isAlreadyUnlocked = false;
 		
@@ -175,7 +175,7 @@ public class StorySelectSceneManager : MonoBehaviour {
 			int rankValue = Prefix.UNLOCKED_RANK_ARR[i-1];
 
 			bool preCheck = true;
-			if(i > 1) preCheck = boolList[i-2];
+			if(i > 1) preCheck = playedList[i-2];
 			
 			if(rank >= rankValue && preCheck && unlockedEp < i)
 			{
