@@ -108,7 +108,6 @@ public class AccountAuthView : MonoBehaviour {
         form.AddField("name", "value");
 
         Hashtable headers = form.headers;
-        byte[] rawData = form.data;
         headers["Authorization"] = "Basic " + System.Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes("BASIC_USER:BASIC_PASSWORD"));
 
         WWW www = new WWW(url, null, headers);
