@@ -438,7 +438,7 @@ public class AfurekoListView : MonoBehaviour {
     {
         
 		//保存先
-		string url = string.Format(appFilePath + "dl_rec/vc_{0}-{1:D3}.mp3", _ep, resourceCheckCount);
+		string savePath = string.Format(appFilePath + "dl_rec/vc_{0}-{1:D3}.mp3", _ep, resourceCheckCount);
 
 
         string assetbundleUrl = (string)downloadDataDic[resourceCheckCount.ToString()];
@@ -464,7 +464,7 @@ public class AfurekoListView : MonoBehaviour {
         }
         catch (WebException) { }
 
-        downloadClient.DownloadFileAsync(serverUri, url);
+        downloadClient.DownloadFileAsync(serverUri, savePath);
     }
     private void downloadClient_DownloadProgressChanged(object sender, DownloadProgressChangedEventArgs e)
     {
