@@ -260,17 +260,17 @@ public class PanelEpImg : MonoBehaviour {
 		string prevTtl = unlockEp ["title"];
 		string prevEpNum = unlockEp ["episode"];
 		
-		int num = Prefix.UNLOCKED_RANK_ARR [epIndex - 1];
+		int unlockRank = Prefix.UNLOCKED_RANK_ARR [epIndex - 1];
 
 		string s = string.Empty;
 		if (epIndex == 1) {
-			s =  "ストーリー" + epNum + "『" + title + "』\n\n解放条件\n"+"ランクを"+num +"にする";
+			s =  "ストーリー" + epNum + "『" + title + "』\n\n解放条件\n"+"ランクを"+unlockRank +"にする";
 		}else if (epIndex == 2) {
 
 			s =  "ストーリー" + epNum + "『" + title + "』\n\n解放条件\n" + prevEpNum + "『" + prevTtl + "』を聴く";
 		}else {
 
-			s =  "ストーリー" + epNum + "『" + title + "』\n\n解放条件\n"+"ランクを"+num +"にする\n"+ prevEpNum + "『" + prevTtl + "』を聴く";
+			s =  "ストーリー" + epNum + "『" + title + "』\n\n解放条件\n"+"ランクを"+unlockRank +"にする\n"+ prevEpNum + "『" + prevTtl + "』を聴く";
 		}
 
 		int jewel = SaveDataManager.LoadIntValueWithKey ("userJewel");
