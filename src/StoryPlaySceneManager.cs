@@ -78,8 +78,7 @@ public class StoryPlaySceneManager : MonoBehaviour
 		MusicManager.stopImmediate ();
 		Resources.UnloadUnusedAssets();
 
-		Sprite sp = Resources.Load<Sprite> ("Images/Story/img/"+"epBG_"+epIndex);
-		BackGround.sprite2D = sp;
+		BackGround.sprite2D = Resources.Load<Sprite> ("Images/Story/img/"+"epBG_"+epIndex);
 
 
 
