@@ -7,7 +7,7 @@ public class GallerySceneManager : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		MainSceneManager.AppearMenuButtonType = 0;
+		MainSceneManager.AppearMenuButtonType = MainSceneManager.APPEAR_MAIN_MENU;
 		ShopSceneManager.IsPlayVoice = false;
 	}
 

@@ -103,7 +103,7 @@ public class PhoneManager : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		MainSceneManager.AppearMenuButtonType = 0;
+		MainSceneManager.AppearMenuButtonType = MainSceneManager.APPEAR_MAIN_MENU;
 
 		MusicManager.stopImmediate ();
 	}

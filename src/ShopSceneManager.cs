@@ -55,7 +55,7 @@ public class ShopSceneManager : MonoBehaviour {
 	#endregion
 
 	void Start () {
-		MainSceneManager.AppearMenuButtonType = 0;
+		MainSceneManager.AppearMenuButtonType = MainSceneManager.APPEAR_MAIN_MENU;
 		if(IsPlayVoice || !MusicManager.getAudioSource().isPlaying){
 			MusicManager.play("Sounds/BGM/BGM_S1", 0, 0);
 		}
