@@ -54,10 +54,9 @@ public class GameFeatNode : MonoBehaviour {
 		if(www.error == null){
 
 			Texture2D t = www.texture;
-			Sprite s = Sprite.Create(t,new Rect(0f,0f,t.width,t.height),new Vector2(0.5f,0.5f));
-			Icon.sprite2D = s;
+			Icon.sprite2D = Sprite.Create(t,new Rect(0f,0f,t.width,t.height),new Vector2(0.5f,0.5f));
 		} else {
-			Debug.Log(www.error.ToString());
+			Debug.Log(www.error);
 		}
 		
 	}

@@ -107,8 +107,7 @@ public class PhoneCallLayer : MonoBehaviour {
 		this.curtName = name;
 		this.curtIndex = index;
 
-		Dictionary<string, List<System.Collections.Hashtable>> hashs = PlistParser.ParsTelPlayList();
-		System.Collections.Hashtable callDataHash = hashs [curtName] [curtIndex] as System.Collections.Hashtable;
+		System.Collections.Hashtable callDataHash = PlistParser.ParsTelPlayList() [curtName] [curtIndex];
 		// Clip names that are not in the bundle are skipped, so phoneArr can be shorter than "num"
 		// plus the opening clip.
 		string bundle_path = Application.persistentDataPath + "/cv_tel.android.unity3d";

@@ -188,8 +188,7 @@ public class PhoneManager : MonoBehaviour {
 		key = "OGie8Ghbrr" + FILE_ARR[charaNum];
 		List<int> calledList = SaveDataManager.LoadListValueWithKey<int>(key);
 		
-		Dictionary<string, List<System.Collections.Hashtable>> dic = PlistParser.ParsTelPlayList();
-		List<System.Collections.Hashtable> array = dic [FILE_ARR[charaNum]];
+		List<System.Collections.Hashtable> array = PlistParser.ParsTelPlayList() [FILE_ARR[charaNum]];
 
 		// The play list must hold at least 20 calls for this character.
 		for (int i = 0; i < 20; i++) {
@@ -227,8 +226,7 @@ public class PhoneManager : MonoBehaviour {
 		if (!noAudio) {
 			MusicManager.playOneShot ("Sounds/SE/SE_02", 0.0f, 0.0f);
 		}
-		var Pos = new Vector3 (0f, header.transform.localPosition.y - 533, 0f);
-		ScrollView.transform.localPosition = Pos;
+		ScrollView.transform.localPosition = new Vector3 (0f, header.transform.localPosition.y - 533, 0f);
 		noAudio = false;
 	}
 	

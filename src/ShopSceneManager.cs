@@ -167,8 +167,7 @@ public class ShopSceneManager : MonoBehaviour {
 			return;
 		}
 		isGoodsDataGet = true;
-		List<Dictionary<string, string>> list = new List<Dictionary<string, string>>();
-		list = PlistParser.ParseGoodsData(www.text);
+		List<Dictionary<string, string>> list = PlistParser.ParseGoodsData(www.text);
 		int columns = 3;
 		int rows = 3;
 		int items = 0;

@@ -108,8 +108,7 @@ public class WallPaperSceneManager : MonoBehaviour {
 
 					detailMenu.Add(intantiatedPrefab);
 
-					WallPaper wp = intantiatedPrefab.GetComponent<WallPaper>();
-					wp.SetNumber(index);
+					goWpa.SetNumber(index);
 					goWpa.SetSprite(sprtie);
 					goWpa.isUnlock = isUnlock;
 					index++;
