@@ -188,7 +188,7 @@ public class PhoneManager : MonoBehaviour {
 		key = "OGie8Ghbrr" + FILE_ARR[charaNum];
 		List<int> calledList = SaveDataManager.LoadListValueWithKey<int>(key);
 		
-		List<System.Collections.Hashtable> array = PlistParser.ParsTelPlayList() [FILE_ARR[charaNum]];
+		List<System.Collections.Hashtable> callList = PlistParser.ParsTelPlayList() [FILE_ARR[charaNum]];
 
 		// The play list must hold at least 20 calls for this character.
 		for (int i = 0; i < 20; i++) {
@@ -201,11 +201,11 @@ public class PhoneManager : MonoBehaviour {
 
 			PhoneListen listenScript = label.GetComponent<PhoneListen>();
 			if(calledList.Contains(i)){
-				caption = (string)array[i] ["caption"];
+				caption = (string)callList[i] ["caption"];
 				isOpen = true;
 			} else {
 				if(getList.Contains(i)){
-					caption = (string)array[i] ["caption"];
+					caption = (string)callList[i] ["caption"];
 					isOpen = false;
 				} else {
 					isOpen = false;
@@ -271,9 +271,9 @@ public class PhoneManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// result is the zero-based call index of the character named getName.
+	/// callIndex is the zero-based call index of the character named getName.
 	/// </summary>
-	public void ReplayBtn(string getName, int result){
+	public void ReplayBtn(string getName, int callIndex){
 		MusicManager.playOneShot ("Sounds/SE/SE_02", 0.0f, 0.0f);
 
 		this.reCall = true;
@@ -288,7 +288,7 @@ public class PhoneManager : MonoBehaviour {
 		usv.Hidden (0.25f);
 
 		phoneCallLayer.SetActive (true);
-		phoneCallLayer.GetComponent<PhoneCallLayer> ().Call (getName, result, true, false);
+		phoneCallLayer.GetComponent<PhoneCallLayer> ().Call (getName, callIndex, true, false);
 	}
 
 	public void Accept(){
