@@ -230,15 +230,15 @@ public class ShopSceneManager : MonoBehaviour {
 			var str = PlcrAndroidGameFeatUtil.GetCustomAds();
 			
 			try {
-				LitJson.JsonData obj = LitJson.JsonMapper.ToObject(str);
+				LitJson.JsonData ads = LitJson.JsonMapper.ToObject(str);
 				GetComponent<ScrollViewUtil>().ResetPosition(GFScrollView.GetComponent<UIScrollView>());
 				var from = 0f;
 				var adWidth = 180f;
-				for(var i = 0; i < obj.Count; i++){
-					var prefab = NGUITools.AddChild(GFScrollView, GameFeatNodePref);
-					prefab.transform.localPosition = new Vector3(-228, from, 0);
+				for(var i = 0; i < ads.Count; i++){
+					var node = NGUITools.AddChild(GFScrollView, GameFeatNodePref);
+					node.transform.localPosition = new Vector3(-228, from, 0);
 					from = from - adWidth;
-					prefab.GetComponent<GameFeatNode>().SetData(obj[i]);
+					node.GetComponent<GameFeatNode>().SetData(ads[i]);
 				}
 			} catch (Exception){
 
