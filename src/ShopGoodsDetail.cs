@@ -28,8 +28,8 @@ public class ShopGoodsDetail : MonoBehaviour {
 		alert.ShowMultiAlert("商品購入ページヘ移動しますか？\nブラウザが起動します", new AlertViewControler.OnComplete(Choose), "はい", "いいえ");
 	}
 
-	public void Choose(bool type){
-		if(type){
+	public void Choose(bool success){
+		if(success){
 			Application.OpenURL(plistData["url"]);
 		}
 	}
