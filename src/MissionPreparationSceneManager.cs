@@ -361,15 +361,15 @@ public class MissionPreparationSceneManager : MonoBehaviour
 
 		// Toggles between the config layer and the difficulty layer; exactly one of the two stays
 		// active.
-		bool flag = true;
+		bool showDifficulty = true;
 		if (SelectDifficultyLayer.activeSelf == true){
-			flag = false;
+			showDifficulty = false;
 			MusicManager.playOneShot ("Sounds/SE/SE_03", 0.0f, 0.0f);
 		}else{
 			MusicManager.playOneShot ("Sounds/SE/SE_02", 0.0f, 0.0f);
 		}
-		MissionConfigLayer.gameObject.SetActive (!flag);
-		SelectDifficultyLayer.SetActive (flag);
+		MissionConfigLayer.gameObject.SetActive (!showDifficulty);
+		SelectDifficultyLayer.SetActive (showDifficulty);
 	}
 
 	/// <summary>
@@ -380,41 +380,41 @@ public class MissionPreparationSceneManager : MonoBehaviour
 	public void SelectedDifficulty(Prefix.Difficulty dif){
 		difficulty = dif;
 		
-		bool flag = true;
+		bool showDifficulty = true;
 		if (SelectDifficultyLayer.activeSelf == true){
-			flag = false;
+			showDifficulty = false;
 			MusicManager.playOneShot ("Sounds/SE/SE_02", 0.0f, 0.0f);
 		}else{
 			MusicManager.playOneShot ("Sounds/SE/SE_02", 0.0f, 0.0f);
 		}
-		MissionConfigLayer.gameObject.SetActive (!flag);
-		SelectDifficultyLayer.SetActive (flag);
+		MissionConfigLayer.gameObject.SetActive (!showDifficulty);
+		SelectDifficultyLayer.SetActive (showDifficulty);
 	}
 
 	public void EquipList(){
-		bool flag = true;
+		bool showEquipList = true;
 		if (EquipListLayer.activeSelf == true){
-			flag = false;
+			showEquipList = false;
 			MusicManager.playOneShot ("Sounds/SE/SE_03", 0.0f, 0.0f);
 		}else{
 			EquipListLayer.GetComponent<MpsEquipListLayer>().Init(charaSelected, equipSelected);
 		}
-		MissionConfigLayer.gameObject.SetActive (!flag);
-		EquipListLayer.SetActive (flag);
+		MissionConfigLayer.gameObject.SetActive (!showEquipList);
+		EquipListLayer.SetActive (showEquipList);
 	}
 
 	public void Ranking(){
 		Debug.Log("ランキングレイヤー表示");
-		bool flag = true;
+		bool showRanking = true;
 		if (ShowRankingLayer.activeSelf == true){
-			flag = false;
+			showRanking = false;
 			MusicManager.playOneShot ("Sounds/SE/SE_03", 0.0f, 0.0f);
 		}else{
 			MusicManager.playOneShot ("Sounds/SE/SE_02", 0.0f, 0.0f);
 		}
-		MissionConfigLayer.gameObject.SetActive (!flag);
-		ShowRankingLayer.SetActive (flag);
-		if(flag)ShowRankingLayer.GetComponent<MissionRanking>().Init((int)charaSelected,(int)difficulty);
+		MissionConfigLayer.gameObject.SetActive (!showRanking);
+		ShowRankingLayer.SetActive (showRanking);
+		if(showRanking)ShowRankingLayer.GetComponent<MissionRanking>().Init((int)charaSelected,(int)difficulty);
 	}
 
 	void OnGUI(){
