@@ -75,7 +75,7 @@ public class MissionPreparationSceneManager : MonoBehaviour
 		List<bool> unlocked = SaveDataManager.LoadListValueWithKey<bool>("B9gG7he7gg");
 
 		// Entry 19 of the unlock list also gates the Naru partner in CharacterSelect.
-		if( (bool)unlocked[19] == true ){
+		if( unlocked[19] == true ){
 			Sprite clearBg = Resources.Load<Sprite>("Images/Mission/pre/selectBG_clear");
 			SelectBG.sprite2D = clearBg;
 		}
@@ -86,13 +86,13 @@ public class MissionPreparationSceneManager : MonoBehaviour
 		// decides the filter, and entry 7 removes it completely.
 		if (unlocked [7] == true) {
 			showFilter = false;
-		}else if ((bool)unlocked[6] == true) {
+		}else if (unlocked[6] == true) {
 			wfName = "selectFilter_4";
-		}else if ((bool)unlocked[4] == true) {
+		}else if (unlocked[4] == true) {
 			wfName = "selectFilter_3";
-		}else if ((bool)unlocked[2] == true) {
+		}else if (unlocked[2] == true) {
 			wfName = "selectFilter_2";
-		}else if ((bool)unlocked[0] == true) {
+		}else if (unlocked[0] == true) {
 			wfName = "selectFilter_1";
 		}
 
@@ -259,7 +259,7 @@ public class MissionPreparationSceneManager : MonoBehaviour
 		
 		switch (btnName) {
 		case "BoxSakichi":
-			if ((bool)unlocked[2] == true) {
+			if (unlocked[2] == true) {
 				characterTag = "sakichi";
 				charaSelected = Prefix.Chara.SAKICHI;
 			} else {
@@ -270,7 +270,7 @@ public class MissionPreparationSceneManager : MonoBehaviour
 			break;
 			
 		case "BoxPina":
-			if ((bool)unlocked[4] == true){
+			if (unlocked[4] == true){
 				characterTag = "pina";
 				charaSelected = Prefix.Chara.PINA;
 			} else {
@@ -281,7 +281,7 @@ public class MissionPreparationSceneManager : MonoBehaviour
 			break;
 			
 		case "BoxKyou":
-			if ((bool)unlocked[6] == true){
+			if (unlocked[6] == true){
 				characterTag = "kyou";
 				charaSelected = Prefix.Chara.KYOU;
 			} else {
@@ -297,7 +297,7 @@ public class MissionPreparationSceneManager : MonoBehaviour
 			break;
 			
 		case "BoxPres":
-			if ((bool)unlocked[7] == true){
+			if (unlocked[7] == true){
 				characterTag = "pres";
 				charaSelected = Prefix.Chara.PRES;
 			} else {
@@ -309,7 +309,7 @@ public class MissionPreparationSceneManager : MonoBehaviour
 			
 		case "BoxNaru":
 			// A locked Naru returns with no sound and no alert, unlike the other partners.
-			if ((bool)unlocked[19] == false){
+			if (unlocked[19] == false){
 				return;
 			}
 			characterTag = "naru";

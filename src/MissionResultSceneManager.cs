@@ -131,7 +131,7 @@ public class MissionResultSceneManager : MonoBehaviour
 		}
 
 		if (!isGameOver) {
-			float tsc = (float)_score;
+			float tsc = _score;
 			// Example: score 4500 gives exp 10 + 45 = 55 and gold 25 + 9 = 34. A failed mission
 			// leaves both at 0 and saves no best score.
 			_addExp = (int)( 10 + tsc/100);
@@ -177,7 +177,7 @@ public class MissionResultSceneManager : MonoBehaviour
 			string cKey = "Lkg9GU83GH" + order;
 			Debug.Log("key" + cKey);
 			int sameStageCnt = SaveDataManager.LoadIntValueWithKey(cKey);
-			sameStageCnt = (int)sameStageCnt + 1;
+			sameStageCnt = sameStageCnt + 1;
 			SaveDataManager.SaveIntValueWithKey (cKey, sameStageCnt);
 			
 			// Counts only Normal or Hard clears. The flags are set when the count reaches exactly
@@ -386,7 +386,7 @@ public class MissionResultSceneManager : MonoBehaviour
 		// Only the first still-locked entry is examined. If the rank is too low, uKey stays empty
 		// for this transition.
 		for (int i = 0; i < unlocked.Count; i++) {
-			bool val = (bool)unlocked[i];
+			bool val = unlocked[i];
 			if (val == false) {
 				int requestRank = Prefix.UNLOCKED_RANK_ARR[i];
 				int myRank = usv.rank;
