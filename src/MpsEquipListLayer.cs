@@ -33,7 +33,7 @@ public class MpsEquipListLayer : MonoBehaviour {
 
     public GameObject EquipCheck;         // チェック
 
-    private List<bool> arr;                                         // 開放されたかどうか
+    private List<bool> unlocked;                                    // 開放されたかどうか
 
     public AlertViewControler alert;
 
@@ -100,10 +100,10 @@ public class MpsEquipListLayer : MonoBehaviour {
         // i runs one ahead of x and is 1-based, matching the image file numbers; HeadPhones must
         // have at least as many entries as the unlock list.
         int i = 1;
-        arr = SaveDataManager.LoadListValueWithKey<bool> ("kGI9dhha");
-        for (int x = 0; x < arr.Count; ++x)
+        unlocked = SaveDataManager.LoadListValueWithKey<bool> ("kGI9dhha");
+        for (int x = 0; x < unlocked.Count; ++x)
         {
-            if (arr[i - 1] == false)
+            if (unlocked[i - 1] == false)
             {
                 Sprite img = Resources.Load<Sprite>("Images/Mission/pre/equipItem/equipItem" + i + "_disabled");
                 HeadPhones[i - 1].sprite2D = img;
@@ -204,7 +204,7 @@ public class MpsEquipListLayer : MonoBehaviour {
             }
             else
             {
-                if (arr[i] == true)
+                if (unlocked[i] == true)
                 {
                     Sprite img = Resources.Load<Sprite>("Images/Mission/pre/equipItem/equipItem" + (i + 1) + "_detail");
                     HeadPhones[i].sprite2D = img;
@@ -235,7 +235,7 @@ public class MpsEquipListLayer : MonoBehaviour {
     public void SetEquip1()
     {
         int i = 1;
-        if (arr[i-1] == false){
+        if (unlocked[i-1] == false){
             ShowEquipAlert(i-1);
             return;
         }
@@ -248,7 +248,7 @@ public class MpsEquipListLayer : MonoBehaviour {
     public void SetEquip2()
     {
         int i = 2;
-        if (arr[i-1] == false){
+        if (unlocked[i-1] == false){
             ShowEquipAlert(i-1);
             return;
         }
@@ -261,7 +261,7 @@ public class MpsEquipListLayer : MonoBehaviour {
     public void SetEquip3()
     {
         int i = 3;
-        if (arr[i-1] == false){
+        if (unlocked[i-1] == false){
             ShowEquipAlert(i-1);
             return;
         }
@@ -274,7 +274,7 @@ public class MpsEquipListLayer : MonoBehaviour {
     public void SetEquip4()
     {
         int i = 4;
-        if (arr[i-1] == false){
+        if (unlocked[i-1] == false){
             ShowEquipAlert(i-1);
             return;
         }
@@ -287,7 +287,7 @@ public class MpsEquipListLayer : MonoBehaviour {
     public void SetEquip5()
     {
         int i = 5;
-        if (arr[i-1] == false){
+        if (unlocked[i-1] == false){
             ShowEquipAlert(i-1);
             return;
         }
@@ -300,7 +300,7 @@ public class MpsEquipListLayer : MonoBehaviour {
     public void SetEquip6()
     {
         int i = 6;
-        if (arr[i-1] == false){
+        if (unlocked[i-1] == false){
             ShowEquipAlert(i-1);
             return;
         }
@@ -313,7 +313,7 @@ public class MpsEquipListLayer : MonoBehaviour {
     public void SetEquip7()
     {
         int i = 7;
-        if (arr[i-1] == false){
+        if (unlocked[i-1] == false){
             ShowEquipAlert(i-1);
             return;
         }
@@ -326,7 +326,7 @@ public class MpsEquipListLayer : MonoBehaviour {
     public void SetEquip8()
     {
         int i = 8;
-        if (arr[i-1] == false){
+        if (unlocked[i-1] == false){
             ShowEquipAlert(i-1);
             return;
         }
