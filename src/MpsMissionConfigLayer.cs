@@ -108,25 +108,25 @@ public class MpsMissionConfigLayer : MonoBehaviour {
     /// </summary>
     private void ShowRank(Prefix.Difficulty dif)
     {
-        int isChar = (int)charaSelected;
+        int charaNum = (int)charaSelected;
         string dsKey = string.Empty;
         string rsKey = string.Empty;
         switch (dif)
         {
             case Prefix.Difficulty.kDifficultyEasy:
                 DifLabel.text = "イージー";
-                dsKey = "dRt7F7Wff33" + isChar;
-                rsKey = "j93us8gfdaG" + isChar;
+                dsKey = "dRt7F7Wff33" + charaNum;
+                rsKey = "j93us8gfdaG" + charaNum;
                 break;
             case Prefix.Difficulty.kDifficultyNormal:
                 DifLabel.text =  "ノーマル";
-                dsKey = "oogjge8osd9" + isChar;
-                rsKey = "mvidUE8vd6G" + isChar;
+                dsKey = "oogjge8osd9" + charaNum;
+                rsKey = "mvidUE8vd6G" + charaNum;
                 break;
             case Prefix.Difficulty.kDifficultyHard:
                 DifLabel.text = "ハード";
-                dsKey = "9sdpyu93oes" + isChar;
-                rsKey = "IUgvhY7Dgqe" + isChar;
+                dsKey = "9sdpyu93oes" + charaNum;
+                rsKey = "IUgvhY7Dgqe" + charaNum;
                 break;
         }
 
