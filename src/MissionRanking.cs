@@ -140,21 +140,21 @@ public class MissionRanking : MonoBehaviour {
 		
 		for (int i = 0; i < list.Count; i++) {
 			KiiObject obj = list[i];
-			string txt2 = string.Empty;
+			string objText = string.Empty;
 			foreach (string key in obj.Keys())
 			{
-				txt2 = txt2 + key + " : ";
-				txt2 = txt2 + obj[key] + "\n";
+				objText = objText + key + " : ";
+				objText = objText + obj[key] + "\n";
 			}
-			Debug.Log( txt2 );
-			txt2 = string.Empty;
+			Debug.Log( objText );
+			objText = string.Empty;
 			
-			GameObject bonus = NGUITools.AddChild(ScrollView,RankingNode);
-			Vector3 localPos = bonus.transform.localPosition;
+			GameObject nodeObj = NGUITools.AddChild(ScrollView,RankingNode);
+			Vector3 localPos = nodeObj.transform.localPosition;
 			localPos.y+=i*-120;
 			localPos.x = -89;
-			bonus.transform.localPosition = localPos;
-			RankingNode node = bonus.GetComponent<RankingNode>();
+			nodeObj.transform.localPosition = localPos;
+			RankingNode node = nodeObj.GetComponent<RankingNode>();
 			node.SetData(i+1,obj);
 			
 		}
