@@ -147,13 +147,13 @@ public class MissionStageSelectSceneManager : MonoBehaviour {
     {
         // Shows the confirm dialog and, when confirmed, spends stamina and starts the mission
         // sequence.
-        Prefix.Difficulty slist = selectedIndex;
+        Prefix.Difficulty difficulty = selectedIndex;
         MusicManager.playOneShot("Sounds/SE/SE_02", 0f, 0f);
 
         // Stamina cost per difficulty: Easy 5, Normal 7, Hard 10; these must match the numbers
         // written in the messages below.
         int cons = 0;
-        switch (slist) {
+        switch (difficulty) {
         case Prefix.Difficulty.kDifficultyEasy:
             cons = 5;
             break;
@@ -166,9 +166,9 @@ public class MissionStageSelectSceneManager : MonoBehaviour {
         }
 
         string msg = "";
-        if (slist == Prefix.Difficulty.kDifficultyEasy) {
+        if (difficulty == Prefix.Difficulty.kDifficultyEasy) {
             msg = "サキチの高校\nスタミナ消費量:5\n難易度:イージー\n\nミッションを開始しますか？";
-        } else if (slist == Prefix.Difficulty.kDifficultyHard) {
+        } else if (difficulty == Prefix.Difficulty.kDifficultyHard) {
             msg = "商店街\nスタミナ消費量:10\n難易度:ハード\n\nミッションを開始しますか？";
         } else {
             msg = "地下モール\nスタミナ消費量:7\n難易度:ノーマル\n\nミッションを開始しますか？";
