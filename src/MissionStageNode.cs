@@ -58,9 +58,9 @@ public class MissionStageNode : MonoBehaviour {
 		// Without a saved best score the labels keep their default text; an unknown difficulty
 		// leaves the key empty.
 		if (PlayerPrefs.HasKey(key)) {
-			UILabel num = HsNumLabel.GetComponent<UILabel>();
+			UILabel hsLabel = HsNumLabel.GetComponent<UILabel>();
 			d = SaveDataManager.LoadIntValueWithKey(key);
-			num.text = d.ToString("D7");
+			hsLabel.text = d.ToString("D7");
 			ScoreRankLabel.GetComponent<UILabel>().text = SaveDataManager.LoadStringValueWithKey(rankKey);
 		}
 	}
