@@ -165,16 +165,16 @@ public class MpsEquipListLayer : MonoBehaviour {
         string value = equipingList[index]["reward"];
         string desc = equipingList[index]["desc"];
 
-        string temp = string.Empty;
+        string message = string.Empty;
         if (difnum > 0)
         {
-            temp = value + "\n\n解除条件\nあと" + difnum + "回" + desc;
+            message = value + "\n\n解除条件\nあと" + difnum + "回" + desc;
         }
         else
         {
-            temp = value + "\n\n解除条件\n" + desc;
+            message = value + "\n\n解除条件\n" + desc;
         }
-        alert.ShowSingleAlert(temp,null,"確認");
+        alert.ShowSingleAlert(message,null,"確認");
     }
 
     /// <summary>
