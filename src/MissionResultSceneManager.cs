@@ -243,8 +243,7 @@ public class MissionResultSceneManager : MonoBehaviour
 		// Each pass adds 0.02 until the total passes 1, so about 50 random frames. The other
 		// counters use 2.5, 3 and 3.5 for longer runs.
 		while (checker_1 <= 1f) {
-			string num = Random.Range (0, 10000000).ToString ("D7");
-			ScoreNumLabel.text = num;
+			ScoreNumLabel.text = Random.Range (0, 10000000).ToString ("D7");
 			checker_1 += 0.02f;
 			yield return new WaitForSeconds (0.01f);
 		}
@@ -260,8 +259,7 @@ public class MissionResultSceneManager : MonoBehaviour
 	private IEnumerator ComboShuffleAnime()
 	{
 		while (checker_2 <= 2.5f) {
-			string num = Random.Range (0, 10000000).ToString ("D7");
-			ComboNumLabel.text = num;
+			ComboNumLabel.text = Random.Range (0, 10000000).ToString ("D7");
 			checker_2 += 0.02f;
 			yield return new WaitForSeconds (0.01f);
 		}
@@ -273,8 +271,7 @@ public class MissionResultSceneManager : MonoBehaviour
 	private IEnumerator TrustShuffleAnime()
 	{
 		while (checker_3 <= 3f) {
-			string num = Random.Range (0, 10000000).ToString ("D7");
-			GoldNumLabel.text = num;
+			GoldNumLabel.text = Random.Range (0, 10000000).ToString ("D7");
 			checker_3 += 0.02f;
 			yield return new WaitForSeconds (0.01f);
 		}
@@ -285,8 +282,7 @@ public class MissionResultSceneManager : MonoBehaviour
 	private IEnumerator ExpShuffleAnime()
 	{
 		while (checker_4 <= 3.5f) {
-			string num = Random.Range (0, 10000000).ToString ("D7");
-			ExpNumLabel.text = num;
+			ExpNumLabel.text = Random.Range (0, 10000000).ToString ("D7");
 			checker_4 += 0.02f;
 			yield return new WaitForSeconds (0.01f);
 		}
