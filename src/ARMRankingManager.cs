@@ -244,8 +244,7 @@ public class ARMRankingManager : MonoBehaviour
 
 
 		// 今日のシーズン日付取得
-		var nowdatetime = DateTime.Now;
-		var nowdatetimestr = nowdatetime.ToString ("yyyyMMddHHmmss");
+		var nowdatetimestr = DateTime.Now.ToString ("yyyyMMddHHmmss");
 		rdic ["ARMSaveKeyRankingDate"] = Int64.Parse( nowdatetimestr  );
 
 		Debug.Log ("日付の更新 " + nowdatetimestr);

@@ -44,8 +44,7 @@ public class RankingNode : MonoBehaviour {
 		
 		if(www.error == null){
 			Texture2D t = www.texture;
-			Sprite s = Sprite.Create(t,new Rect(0f,0f,t.width,t.height),new Vector2(0.5f,0.5f));
-			Icon.sprite2D = s;
+			Icon.sprite2D = Sprite.Create(t,new Rect(0f,0f,t.width,t.height),new Vector2(0.5f,0.5f));
 		}
 		
 	}
