@@ -155,7 +155,7 @@ public class ARMUserManager :  MonoBehaviour  {
 
 	private static void SaveUserData( OnComplete Callback) {
 
-		if (! user.Has ("ARMUserDataURI".ToString())) {
+		if (! user.Has ("ARMUserDataURI")) {
 
 			UserFields fields = new UserFields();
 
