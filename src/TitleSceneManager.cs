@@ -298,8 +298,7 @@ public class TitleSceneManager : MonoBehaviour
 				FilterList.Add (false);
 				FilterList.Add (false);
 				FilterList.Add (false);
-				var Filter001 = FilterList;
-				SaveDataManager.SaveListValueWithKey <bool> ("kGI9dhha", Filter001);
+				SaveDataManager.SaveListValueWithKey <bool> ("kGI9dhha", FilterList);
 
 				FilterList = new System.Collections.Generic.List<bool> ();
 				FilterList.Add (true);
@@ -331,8 +330,7 @@ public class TitleSceneManager : MonoBehaviour
 				FilterList.Add (false);	
 				FilterList.Add (false);
 
-				var FilterMain = FilterList;
-				SaveDataManager.SaveListValueWithKey <bool>("JFJFJu73", FilterMain);
+				SaveDataManager.SaveListValueWithKey <bool>("JFJFJu73", FilterList);
 				FilterList = new System.Collections.Generic.List<bool> ();
 				FilterList.Add (false);
 				FilterList.Add (false);
@@ -355,8 +353,7 @@ public class TitleSceneManager : MonoBehaviour
 				FilterList.Add (false);
 				FilterList.Add (false);	//20
 		
-				var FilterSide = FilterList;
-				SaveDataManager.SaveListValueWithKey<bool> ("HUGE7#g8", FilterSide);
+				SaveDataManager.SaveListValueWithKey<bool> ("HUGE7#g8", FilterList);
 
 		
 		
