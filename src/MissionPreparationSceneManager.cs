@@ -48,7 +48,7 @@ public class MissionPreparationSceneManager : MonoBehaviour
 
 	void Start()
 	{
-		MainSceneManager.AppearMenuButtonType = 0;
+		MainSceneManager.AppearMenuButtonType = MainSceneManager.APPEAR_MAIN_MENU;
 
 		// The flag is cleared before the dialog appears, so the lecture is offered exactly once
 		// even if the player declines.

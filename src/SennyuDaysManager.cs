@@ -95,7 +95,7 @@ public class SennyuDaysManager : MonoBehaviour {
 		}
 
 		string aNewEp = www.text;
-		string cmp = SaveDataManager.LoadStringValueWithKey ("mmmoiG8d88");
+		string seenUpdate = SaveDataManager.LoadStringValueWithKey ("mmmoiG8d88");
 
 		// Rows are built newest first: row i shows list entry Count-1-i, so with 5 entries row 0
 		// is vol.005 at y 444 and each row sits 175 lower.
@@ -109,7 +109,7 @@ public class SennyuDaysManager : MonoBehaviour {
 			if (i == 0) {
 				// Only the top (newest) row can get the badge; it shows whenever the server's
 				// update text differs from the last saved value.
-				if (aNewEp != cmp) {
+				if (aNewEp != seenUpdate) {
 					IsNewIcon = true;
 					goDaysNum.ShowNewIcon();
 				} else {

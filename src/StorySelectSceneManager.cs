@@ -73,7 +73,7 @@ public class StorySelectSceneManager : MonoBehaviour {
 	/// </summary>
 	private void Start () 
 	{		
-		MainSceneManager.AppearMenuButtonType = 0;
+		MainSceneManager.AppearMenuButtonType = MainSceneManager.APPEAR_MAIN_MENU;
 		ShadePanel.SetActive(true);
 
 		unlockedEp = SaveDataManager.LoadIntValueWithKey( "fDr6EH4y8v" );
